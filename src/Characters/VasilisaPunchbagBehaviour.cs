@@ -1,0 +1,10 @@
+using Spine.Unity;
+using UnityEngine;
+
+namespace Characters
+{
+    public class VasilisaPunchbagBehaviour : MonoBehaviour
+    {
+        public SkeletonAnimation Skeleton;
+    }
+}

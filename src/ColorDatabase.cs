@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "DB/ColorDatabase")]
+public class ColorDatabase: BasicDatabase<ColorItem> {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Items/Color item")]
+public class ColorItem : BaseRoomItem {
+  public Color color;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+
+[CreateAssetMenu(menuName = "Items/Decor")]
+public class DecorItem : BaseRoomPlaceableItem {
+}

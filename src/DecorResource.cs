@@ -1,0 +1,6 @@
+using System;
+
+[System.Serializable]
+public class DecorResource : PlaceableResource {
+  public DecorResource(DecorItem decor) : base(decor) {}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Items/Door")]
+public class DoorItem : BaseRoomPlaceableItem
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "DB/Enemies Database")]
+public class EnemiesDatabase : BasicDatabase<EnemyItem> {
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class FormulaEntry {
+  public long input;
+  public long outputValue;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FrameItem : IdentifiableScriptable
+{
+    public Sprite Sprite;
+    public RoomFrameType frameType;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class HeroAmount
+{
+    public HeroItem hero;
+    public int      amount;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "DB/Heroes Database")]
+public class HeroesDatabase : BasicDatabase<HeroItem> {
+}

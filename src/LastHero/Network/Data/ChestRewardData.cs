@@ -1,0 +1,9 @@
+namespace LastHero.Network.Data
+{
+    public class ChestRewardData
+    {
+        public string chestId;
+        public CurrencyAmount[] currencyReward;
+        public ItemData[] resourceReward;
+    }
+}

@@ -1,0 +1,8 @@
+namespace LastHero.Network.Data
+{
+    public class ErrorMessage
+    {
+        public int errorCode;
+        public string description;
+    }
+}

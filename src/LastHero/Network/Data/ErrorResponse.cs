@@ -1,0 +1,8 @@
+namespace LastHero.Network.Data
+{
+    public class ErrorResponse
+    {
+        public int errorCode;
+        public string description;
+    }
+}

@@ -1,0 +1,9 @@
+namespace LastHero.Network.Data
+{
+    public class ProfileData
+    {
+        public string id;
+        public string name;
+        public bool isUpdated;
+    }
+}

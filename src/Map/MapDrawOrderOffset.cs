@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Map
+{
+    public class MapDrawOrderOffset : MonoBehaviour
+    {
+        public int OrderOffset;
+    }
+}

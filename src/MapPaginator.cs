@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Animator))]
+public class MapPaginator : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MiriZa.Match3
+{
+    public class Unselectable : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using LastHero.Loot;
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Map/Stone")]
+
+public class MissionStoneItem : IdentifiableScriptable
+{
+    public bool UnlockedByDefault;
+    public LocationItem Location;
+    public MissionGroupItem Mission;
+    public List<MissionStoneItem> NextStones;
+    public List<MissionGroupItem> GroupsToUnlock;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "DB/Missions Database")]
+public class MissionsDatabase : BasicDatabase<MissionGroupItem> {
+}

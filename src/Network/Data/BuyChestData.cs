@@ -1,0 +1,10 @@
+using LastHero.Network.Data;
+
+namespace Network.Data
+{
+    public class BuyChestData
+    {
+        public CurrencyAmount[] currenciesWithdrawn;
+        public ChestRewardData reward;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Network.Data.Warcamp
+{
+
+    public class WarcampPartData
+    {
+        public string partId;
+    }
+
+}

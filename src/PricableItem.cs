@@ -1,0 +1,5 @@
+public abstract class PricableItem : IdentifiableScriptable
+{
+    public CurrencyAmount Price;
+    public StorageCategoryType StorageCategory;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "DB/Resource Database")]
+public class ResourcesDatabase: BasicDatabase<ResourceItem> {
+}

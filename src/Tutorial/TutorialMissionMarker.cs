@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Tutorial {
+    [RequireComponent(typeof(MapMission))]
+    public class TutorialMissionMarker : TutorialMarker {
+    }
+}

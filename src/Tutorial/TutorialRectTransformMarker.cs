@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Tutorial {
+    [RequireComponent(typeof(RectTransform))]
+    public class TutorialRectTransformMarker : TutorialMarker {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Tutorial {
+    [RequireComponent(typeof(BoxCollider2D))]
+    public class TutorialWarcampColliderTriggerMarker : TutorialMarker {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "DB/WallpaperDatabase")]
+public class WallpaperDatabase : BasicDatabase<WallpaperItem> {
+
+}
