@@ -1,6 +1,5 @@
 using UniRx;
 using DG.Tweening;
-using LastHero.Network.Data.Map;
 using Spine.Unity;
 using UnityEngine;
 using Renderer = UnityEngine.Renderer;

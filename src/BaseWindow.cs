@@ -1,4 +1,4 @@
-using ExEvent.WindowsEvents;
+using static ExEvent.WindowsEvents;
 using UniRx;
 using UnityEngine;
 

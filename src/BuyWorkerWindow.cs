@@ -1,5 +1,4 @@
 using LastHero.Network;
-using LastHero.Network.Api;
 using LastHero.Network.Data;
 using TMPro;
 using UniRx;
@@ -29,7 +28,7 @@ public class BuyWorkerWindow : BaseWindow
                 {
                     _canExecute.Value = false;
 
-                    NetworkManager.Api.BuyWorker(onSuccess: () =>
+                    NetworkManager.Api.BuyWorker(success: _ =>
                     {
                         _commandOnBuy?.Invoke();
                         Close();

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Managers;
 using LastHero.Network.Data;
 using Network.Data.Map;
-using LastHero.Utils;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
@@ -125,7 +124,7 @@ public class ChestOpenWindow : BaseWindow
 
 		foreach (CurrencyAmount currency in data.currencyReward)
 		{
-			RewardType type = currency.name == CurrencyName.Gold ? RewardType.Gold : RewardType.Crystal;
+			RewardType type = currency.name == Currency.GOLD ? RewardType.Gold : RewardType.Crystal;
 			_rewardQueue.Enqueue(new RewardEntry { Type = type, Amount = currency.amount });
 		}
 

@@ -63,7 +63,7 @@ public class DecorationsStorage
             return;
         }
 
-        Update(ById[id].WithStorage());
+        Update((DecorationItemData) ById[id].WithStorage());
     }
 
     public static void PlaceItem(string itemId, string roomId, IVector2 pos)
@@ -74,7 +74,7 @@ public class DecorationsStorage
             return;
         }
 
-        Update(ById[itemId].WithRoom(roomId, pos));
+        Update((DecorationItemData) ById[itemId].WithRoom(roomId, pos));
     }
     #endregion
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Common.Pattern;
 using IAP;
 using LastHero.Network;
 using Managers;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using Spine;
 using Spine.Unity;
-using UI.Stats;
 using UnityEngine;
 
 [RequireComponent(typeof(CharacterOutfitApplier))]
@@ -41,6 +40,24 @@ public class HeroBehaviour : Characters.BaseCharacter
 
         var animation = _animInfo.AnimationsIdle[UnityEngine.Random.Range(0, _animInfo.AnimationsIdle.Length)];
         Skeleton.state.SetAnimation(0, animation, true);
+    }
+
+    public override void SwitchAnimationToWalk()
+    {
+        if (AnimationState == CharacterAnimationState.AnimationWalk)
+            return;
+
+        AnimationState = CharacterAnimationState.AnimationWalk;
+        Skeleton.state.SetAnimation(0, _animInfo.AnimationWalk, true);
+    }
+
+    public override void SwitchAnimationToRun()
+    {
+        if (AnimationState == CharacterAnimationState.AnimationRun)
+            return;
+
+        AnimationState = CharacterAnimationState.AnimationRun;
+        Skeleton.state.SetAnimation(0, _animInfo.AnimationRun, true);
     }
     
     public void SetHero([CanBeNull] HeroItem resource)

@@ -1,4 +1,3 @@
-using Busy.LastHero.ItemDatabase;
 using Firebase.Analytics;
 using LastHero.Network;
 using LastHero.Network.Data;

@@ -1,6 +1,5 @@
 using System;
 using ExEvent;
-using StoreTableAPI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -17,7 +17,7 @@ public class Match3Goal : MonoBehaviour
     private int _goalCount;
     private int _currentCount;
 
-    public void Setup(Sprite icon, LevelConfiguration.GoalInfo lgi)
+    public void Setup(Sprite icon, MiriZa.Match3.LevelConfiguration.GoalInfo lgi)
     {
         _icon.sprite = icon;
 

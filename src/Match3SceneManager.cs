@@ -14,7 +14,7 @@ public class Match3SceneManager : BaseSceneManager {
     [SerializeField]
     private SpriteRenderer _boardSprite;
 
-    private LevelConfiguration.NewConfig _config;
+    private NewConfig _config;
 
     #region Lifecycle
 
@@ -45,7 +45,7 @@ public class Match3SceneManager : BaseSceneManager {
 
     private void LoadConfig() {
         var textAsset = Resources.Load<TextAsset>("Match3Config/NewConfig");
-        _config = Newtonsoft.Json.JsonConvert.DeserializeObject<LevelConfiguration.NewConfig>(textAsset.text);
+        _config = Newtonsoft.Json.JsonConvert.DeserializeObject<NewConfig>(textAsset.text);
     }
 
     [ExEventHandler(typeof(Match3Events.BoardStartLoading))]

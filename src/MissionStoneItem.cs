@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LastHero.Loot;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Map/Stone")]

@@ -1,5 +1,3 @@
-using Behaviours;
-using Components;
 using DG.Tweening;
 using ExEvent;
 using LastHero;
@@ -262,7 +260,7 @@ public class PalaceBehaviour : Singleton<PalaceBehaviour>
     {
         if (visitor == null) return;
         var go = Instantiate(_visitorPrefabs[_visitorRandom], new Vector3(-100, -100, 0), Quaternion.identity, CharactersRoot);
-        var vb = go.GetComponent<Behaviours.Characters.VisitorBehaviour>();
+        var vb = go.GetComponent<Characters.VisitorBehaviour>();
         vb.SetVisitor(visitor);
         _visitorRandom = (_visitorRandom + 1) % _visitorPrefabs.Length;
     }

@@ -5,7 +5,6 @@ using LastHero.Network;
 using LastHero.Network.Data;
 using UniRx;
 using UnityEngine;
-using VectorExtension;
 
 public class PalaceLevelupManager : ExEvent.EventBehaviour {
     static int _lastLevel = 0;

@@ -441,7 +441,7 @@ public class PathFinder : Singleton<PathFinder>
         roomIdMap.Clear();
         roomCoordMap.Clear();
 
-        var allBusyCells = Palace.GetAllBusyCells(byId: true, clone: true);
+        var allBusyCells = Palace.GetAllBusyCells(withAdditionalRoomCells: true);
         foreach (KeyValuePair<string, List<IVector2>> pair in allBusyCells)
         {
             string id = pair.Key;

@@ -1,7 +1,6 @@
 using System.Collections;
 using LastHero.Network;
 using LastHero.Network.Data;
-using LastHero.Network.Data.CommandData;
 using Network.Data;
 using UnityEngine;
 

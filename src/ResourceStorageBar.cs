@@ -1,3 +1,4 @@
+using System;
 using LastHero.Network.Data;
 using UI.Windows;
 using UnityEngine;

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using Characters;
-using Data;
 using LastHero.Network;
 using LastHero.Network.Data;
 using UniRx;
 using UnityEngine;
 using ExEvent;
-using ExEvent.PalaceEvents;
+using static ExEvent.PalaceEvents;
 using UnityEngine.EventSystems;
 using Random = UnityEngine.Random;
 

@@ -52,7 +52,7 @@ public class RoomCollectablesInfo : MonoBehaviour
         }
     }
 
-    public void CleanAndHide(bool destroyIconsImmediate)
+    public void CleanAndHide(bool destroyIconsImmediate = false)
     {
         Hide(ObjectType.Crystals, false);
         Hide(ObjectType.Gold, false);

@@ -104,7 +104,7 @@ public class RoomEditorWindow : BaseWindow
 	{
 		if (base.gameObject.activeSelf)
 		{
-			ExEvent.WindowsEvents.WindowIsOpening.Call(base.WindowType, IsBlockingWorkdCamera, risePanel: false);
+			ExEvent.WindowsEvents.WindowIsOpening.Call(base.WindowType, IsBlockingWorkdCamera, isLowPass: false);
 		}
 		ShowWindow();
 		editItemAfterZoom = false;

@@ -1,4 +1,3 @@
-using DefaultNamespace.Interfaces;
 using LastHero.Network.Data;
 using TMPro;
 using UnityEngine;

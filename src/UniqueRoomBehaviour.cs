@@ -4,7 +4,7 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using ExEvent;
-using ExEvent.PalaceEvents;
+using static ExEvent.PalaceEvents;
 
 public class UniqueRoomBehaviour : EventBehaviour
 {

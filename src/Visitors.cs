@@ -97,7 +97,7 @@ public class Visitors
 	public static void CancelPurchase(int visitorId)
 	{
 		var copy = visitors[visitorId];
-		visitors[visitorId] = copy.CopyWithoutResource();
+		visitors[visitorId] = copy.CopyWithoutResource(false);
 		OnVisitorUpdated.OnNext(visitors[visitorId]);
 	}
 

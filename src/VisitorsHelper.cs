@@ -1,5 +1,4 @@
 using LastHero.Network;
-using LastHero.Network.Api;
 using UnityEngine;
 
 public class VisitorsHelper : MonoBehaviour

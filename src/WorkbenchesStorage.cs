@@ -152,14 +152,14 @@ public class WorkbenchesStorage
     {
         var wb = Workbenches[id];
 
-        Update(wb.WithStorage());
+        Update((WorkbenchData) wb.WithStorage());
     }
 
     public static void Place(string id, string roomId, IVector2 pos)
     {
         var wb = Workbenches[id];
 
-        Update(wb.WithRoom(roomId, pos));
+        Update((WorkbenchData) wb.WithRoom(roomId, pos));
     }
 
     public static int GetWorkingCount()

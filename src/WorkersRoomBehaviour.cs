@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Characters;
 using ExEvent;
-using ExEvent.PalaceEvents;
-using ExEvent.WorkbenchEvents;
+using static ExEvent.PalaceEvents;
+using static ExEvent.WorkbenchEvents;
 using LastHero.Network;
 using UnityEngine;
 

@@ -306,6 +306,11 @@ namespace Characters
             });
         }
 
+        public static class Layer
+        {
+            public const int Tutorial = 130;
+        }
+
         public void Select(bool cleanActionQueue = false) {
             isSelected = true;
             _actionMachine.Select(cleanActionQueue);

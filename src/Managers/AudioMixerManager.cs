@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using ExEvent;
-using ExEvent.WindowsEvents;
+using static ExEvent.WindowsEvents;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;

@@ -2,7 +2,6 @@ using System.Collections;
 using ExEvent;
 using LastHero.Network;
 using LastHero.Network.Data;
-using Plugins.PathCore.Uniform;
 using UnityEngine;
 
 namespace Managers

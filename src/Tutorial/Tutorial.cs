@@ -2,7 +2,7 @@ using System;
 using ExEvent;
 using Firebase.Analytics;
 using LastHero.Network;
-using Tutorial.Exceptions;
+using Exceptions;
 using UI.Windows.Dialog;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,6 +1,6 @@
 using System.Linq;
 using LastHero.Network.Data;
-using Tutorial.Exceptions;
+using Exceptions;
 using UnityEngine;
 
 namespace Tutorial
@@ -29,7 +29,7 @@ namespace Tutorial
       Assert("level == " + level, palace.level == level);
     }
 
-    public static void AssertLevelAndExp(int level, bool requiredLevelUp)
+    public static void AssertLevelAndExp(int level, bool requiredLevelUp = false)
     {
       var palace = Palace.GetPalace();
       Assert("exactlevel == " + level, palace.level == level && palace.CanLevelUp == requiredLevelUp);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MiriZa.Match3.LevelConfiguration;
 using MiriZa.Match3.Scriptable;
-using MiriZa.Match3.Tutorial;
 using UnityEngine;
 
 namespace MiriZa.Match3

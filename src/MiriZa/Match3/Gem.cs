@@ -291,7 +291,7 @@ namespace MiriZa.Match3
 			_gemSettings.FallTo = cell.transform.localPosition;
 		}
 
-		public float SwapTo(bool isMaster, Vector3 pos, bool secondStageOfSwap)
+		public float SwapTo(bool isMaster, Vector3 pos, bool secondStageOfSwap = false)
 		{
 			_isSecondStageOfSwap = secondStageOfSwap;
 

@@ -23,7 +23,7 @@ namespace MiriZa.Match3
             }
         }
 
-        public void DoCountGem(Scriptable.GemItem item, int count)
+        public void DoCountGem(Scriptable.GemItem item, int count = 1)
         {
             DoCount(LevelConfiguration.GoalType.Gem, item.Id, count);
         }

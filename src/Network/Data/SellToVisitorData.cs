@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LastHero.Network.Data;
-using LastHero.Network.Data.Storages;
 
 namespace Network.Data
 {

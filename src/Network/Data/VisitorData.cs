@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using LastHero.Network;
 using LastHero.Network.Data.Shop;
-using LastHero.Network.Data.Storages;
-using LastHero.Network.Util;
 using Newtonsoft.Json;
 using UnityEngine.Serialization;
  

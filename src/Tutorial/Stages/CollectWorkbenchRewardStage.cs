@@ -3,9 +3,9 @@ using System.Collections;
 using System.Linq;
 using DG.Tweening;
 using ExEvent;
-using ExEvent.CameraEvents;
-using ExEvent.NavigationEvents;
-using ExEvent.VisitorsEvents;
+using static ExEvent.CameraEvents;
+using static ExEvent.NavigationEvents;
+using static ExEvent.VisitorsEvents;
 using UI.Windows.Dialog;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using DG.Tweening;
 using ExEvent;
-using ExEvent.ValuablesEvents;
-using ExEvent.WindowsEvents;
+using static ExEvent.ValuablesEvents;
+using static ExEvent.WindowsEvents;
 using LastHero.Network.Data;
 using TMPro;
 using UI.Valuables;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Grid;
 using Newtonsoft.Json;
 
 namespace LastHero.Network.Data

@@ -135,7 +135,7 @@ namespace LastHero.Network.Data
             if (wbItem.GoldCapacity <= newProducedGold)
                 newProducedGold = wbItem.GoldCapacity;
             long amount = newProducedGold - visualizedReward.amount;
-            return new LastHero.Network.Data.CurrencyAmount(LastHero.Network.Data.Currency.GOLD, amount);
+            return new CurrencyAmount(Currency.GOLD, amount);
         }
 
         public override AbstractRoomItemData WithStorage()

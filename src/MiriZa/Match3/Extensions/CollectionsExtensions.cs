@@ -20,7 +20,7 @@ namespace MiriZa.Match3.Extensions
             return dict.Count == 0;
         }
 
-        public static V GetOrDefault<K, V>(this IDictionary<K, V> dict, K key, V def)
+        public static V GetOrDefault<K, V>(this IDictionary<K, V> dict, K key, V def = default)
         {
             return dict.ContainsKey(key) ? dict[key] : def;
         }

@@ -1,4 +1,5 @@
 using LastHero.Network;
+using Network.Data;
 using LastHero.Network.Data;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,11 @@
+namespace UI.Valuables
+{
+    /// <summary>
+    /// Camera that sees the point valuables fly from
+    /// </summary>
+    public enum SourceCamtype
+    {
+        World,
+        UI
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Direction of the player's pinch zoom
+/// </summary>
+public enum ZoomingDirection
+{
+    None,
+    ZoomIn,
+    ZoomOut
+}
