@@ -139,7 +139,7 @@ namespace UnityEngine
             return c == null ? default(T) : (T)(object)c;
         }
 
-        internal Component GetComponent(Type type)
+        public Component GetComponent(Type type)
         {
             foreach (var c in Components)
             {
@@ -149,6 +149,19 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var result = new List<T>();
+            foreach (var c in Components)
+            {
+                if (!c.IsDestroyed && c is T t)
+                {
+                    result.Add(t);
+                }
+            }
+            return result.ToArray();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)

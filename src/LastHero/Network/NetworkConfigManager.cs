@@ -12,7 +12,7 @@ namespace LastHero.Network
     public class NetworkConfigManager : MonoBehaviour
     {
         private Action _onConfigLoaded;
-        private const string ConfigUrl = "https://config.game.example/config/user/1.0/";
+        public static string ConfigUrl = "https://config.game.example/config/user/1.0/";
 
         private ConfigurationData _config;
 

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using LastHero.Network;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace LastHero.Start
+{
+    // The running game as the host drives it: boot, frames, the player's input, and what the screen shows.
+    public sealed class Game
+    {
+        public const float FrameTime = 1f / 30f;
+
+        public readonly List<string> Log = new List<string>();
+
+        Game()
+        {
+            Application.logMessageReceived += (condition, stack, type) =>
+            {
+                lock (Log)
+                {
+                    Log.Add(type + ": " + condition);
+                }
+            };
+        }
+
+        // Loads scene Begin against the config service at configUrl, as the player starts the app.
+        public static Game Boot(string configUrl, string dataPath = null)
+        {
+            PlayerLoop.Reset();
+            if (dataPath != null)
+            {
+                PlayerLoop.DataPath = dataPath;
+            }
+            System.IO.Directory.CreateDirectory(PlayerLoop.DataPath);
+            NetworkConfigManager.ConfigUrl = configUrl;
+            Prefabs.Clear();
+            Content.Load();
+            SceneManager.RegisterBuilder("Begin", BeginScene.Build);
+            SceneManager.RegisterBuilder("TransitionScene", () => { });
+            SceneManager.RegisterBuilder("PalaceScene", PalaceScene.Build);
+            SceneManager.RegisterBuilder("MapScene", MapScene.Build);
+            SceneManager.RegisterBuilder("WarcampScene", WarcampScene.Build);
+            SceneManager.RegisterBuilder("Match3Scene", Match3Scene.Build);
+            var game = new Game();
+            SceneManager.LoadScene("Begin");
+            game.Frames(1);
+            return game;
+        }
+
+        public void Frames(int count)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                PlayerLoop.RunFrame(FrameTime);
+                Thread.Sleep(1);
+            }
+        }
+
+        public void Wait(float seconds)
+        {
+            Frames(Mathf.CeilToInt(seconds / FrameTime));
+        }
+
+        // Runs frames until the condition holds, at most the given game seconds.
+        public bool WaitUntil(Func<bool> condition, float seconds = 30f)
+        {
+            for (var frames = Mathf.CeilToInt(seconds / FrameTime); frames > 0; frames--)
+            {
+                if (condition())
+                {
+                    return true;
+                }
+                Frames(1);
+            }
+            return condition();
+        }
+
+        public static GameObject Find(string name)
+        {
+            return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+        }
+
+        // Taps a named button or object: its click handlers, else a press and release at its place on screen.
+        public void Tap(string name)
+        {
+            var go = Find(name) ?? throw new ArgumentException("Nothing named " + name + " is on screen");
+            var handlers = go.GetComponents<IPointerClickHandler>();
+            if (handlers.Length > 0)
+            {
+                var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go.transform.position) };
+                foreach (var handler in handlers)
+                {
+                    handler.OnPointerClick(data);
+                }
+            }
+            else
+            {
+                var point = ScreenPoint(go.transform.position);
+                Press(point.x, point.y);
+                Frames(1);
+                Release(point.x, point.y);
+            }
+            Frames(1);
+        }
+
+        public void Press(float x, float y)
+        {
+            Input.HostSetMouse(new Vector3(x, y), true);
+            Frames(1);
+        }
+
+        public void Move(float x, float y)
+        {
+            Input.HostSetMouse(new Vector3(x, y), true);
+            Frames(1);
+        }
+
+        public void Release(float x, float y)
+        {
+            Input.HostSetMouse(new Vector3(x, y), false);
+            Frames(1);
+        }
+
+        static Vector3 ScreenPoint(Vector3 world)
+        {
+            var cam = GameObject.FindGameObjectWithTag("WorldCamera");
+            return cam == null ? world : cam.GetComponent<Camera>().WorldToScreenPoint(world);
+        }
+
+        // The active windows with their texts, then the other texts on screen.
+        public string Screen()
+        {
+            var text = new StringBuilder();
+            var windows = Object.FindObjectsOfType<BaseWindow>().OrderBy(w => w.name).ToList();
+            foreach (var window in windows)
+            {
+                text.AppendLine("[" + window.name + "]");
+                foreach (var line in Texts(window.gameObject))
+                {
+                    text.AppendLine("  " + line);
+                }
+            }
+            var loose = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.GetComponentInChildren<BaseWindow>() == null)
+                .SelectMany(t => Texts(t.gameObject)).ToList();
+            if (loose.Count > 0)
+            {
+                text.AppendLine("[HUD]");
+                foreach (var line in loose)
+                {
+                    text.AppendLine("  " + line);
+                }
+            }
+            return text.ToString();
+        }
+
+        static IEnumerable<string> Texts(GameObject root)
+        {
+            return root.GetComponentsInChildren<TMP_Text>(false).Select(t => t.name + ": " + t.text)
+                .Concat(root.GetComponentsInChildren<Text>(false).Select(t => t.name + ": " + t.text));
+        }
+    }
+}
