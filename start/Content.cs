@@ -92,6 +92,19 @@ namespace LastHero.Start
                 return property;
             }
 
+            // Unity makes a serialized object with its parameterless constructor and sets the fields; a [JsonConstructor]
+            // of the game's (e.g. ResourceReward's, which looks the item up in the running game) is for server JSON only.
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (contract.OverrideCreator != null && objectType.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    contract.OverrideCreator = null;
+                    contract.CreatorParameters.Clear();
+                }
+                return contract;
+            }
+
             protected override JsonContract CreateContract(Type objectType)
             {
                 var contract = base.CreateContract(objectType);

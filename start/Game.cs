@@ -99,7 +99,15 @@ namespace LastHero.Start
                 var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go.transform.position) };
                 foreach (var handler in handlers)
                 {
-                    handler.OnPointerClick(data);
+                    // As the event system does, an exception in a click handler is logged and the game goes on.
+                    try
+                    {
+                        handler.OnPointerClick(data);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
                 }
             }
             else

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Tutorial;
+using UI.Windows.Dialog;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -92,6 +94,30 @@ namespace LastHero.Start
             var button = Add<Button>(parent, name);
             button.onClick.AddListener(onClick);
             return button;
+        }
+
+        // A button the tutorial points at: its marker is the button's name.
+        public static Button MarkedButton(string name, Transform parent, UnityAction onClick)
+        {
+            var button = Button(name, parent, onClick);
+            button.gameObject.AddComponent<TutorialButtonMarker>().Marker = name;
+            return button;
+        }
+
+        // A window as its prefab holds it: the window component and an Animator whose Show and Close states report back.
+        public static T Window<T>(string name, Transform parent) where T : BaseWindow
+        {
+            var go = Obj(name, parent, typeof(Animator), typeof(T));
+            var animator = go.GetComponent<Animator>();
+            animator.AddStateBehaviour("Show", ScriptableObject.CreateInstance<WindowShowBehaviour>());
+            animator.AddStateBehaviour("Close", ScriptableObject.CreateInstance<WindowCloseBehaviour>());
+            return go.GetComponent<T>();
+        }
+
+        // A root canvas that UI objects go under.
+        public static RectTransform Canvas(string name)
+        {
+            return (RectTransform)Obj(name, null, typeof(RectTransform), typeof(UnityEngine.Canvas)).transform;
         }
 
         public static GameObject Prefab(string name, params Type[] components)

@@ -1,0 +1,4 @@
+using Xunit;
+
+// The engine stand-in is static: one game at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
