@@ -42,6 +42,10 @@ namespace LastHero.Start
             System.IO.Directory.CreateDirectory(PlayerLoop.DataPath);
             NetworkConfigManager.ConfigUrl = configUrl;
             Prefabs.Clear();
+            PalacePrefabs.Register();
+            MapPrefabs.Register();
+            WarcampPrefabs.Register();
+            Match3Prefabs.Register();
             Content.Load();
             SceneManager.RegisterBuilder("Begin", BeginScene.Build);
             SceneManager.RegisterBuilder("TransitionScene", () => { });

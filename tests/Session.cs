@@ -89,7 +89,7 @@ public sealed class Session : IDisposable
         }
     }
 
-    static int FreePort()
+    public static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -13,7 +13,9 @@ namespace LastHero.Start
             Kit.Obj("PalaceSceneManager", null, typeof(PalaceSceneManager));
             Cameras();
             Valuables(Kit.Canvas("HUD"));
-            MainWindow(Kit.Canvas("UI"));
+            var ui = Kit.Canvas("UI");
+            MainWindow(ui);
+            PalaceEconomy.Build(ui);
             CommonWindows.Build();
         }
 
