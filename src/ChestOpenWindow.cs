@@ -55,7 +55,7 @@ public class ChestOpenWindow : BaseWindow
 		Instance = this;
 
 		_chestNameTextAnchoredPosition = _chestNameText.anchoredPosition;
-		_videoButton = GetComponentInChildren<ChestBonusVideoButton>();
+		_videoButton = GetComponentInChildren<ChestBonusVideoButton>(true);
 	}
 
 	public static void ShowBonus(ChestItem chest, ChestRewardData data)

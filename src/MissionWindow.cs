@@ -49,6 +49,7 @@ public class MissionWindow : BaseWindow
             {
                 list.AddLast(slot);
                 slot.OnClickHero = item => HeroInfoWindow.Instance.Show(item);
+                slot.OnClickResource = item => RecipeInfoWindow.Instance.Show(item);
             }
         }
         slotsOrdered = list.ToArray();
@@ -100,11 +101,11 @@ public class MissionWindow : BaseWindow
         int i = 0;
         for (int h = 0; h < resource.Enemy.RequiredArmy.Count; h++, i++)
         {
-            enoughResources = enoughResources && slotsOrdered[i].BindTo(resource.Enemy.RequiredArmy[h]);
+            enoughResources = slotsOrdered[i].BindTo(resource.Enemy.RequiredArmy[h]) && enoughResources;
         }
         for (int r = 0; r < resource.Enemy.RequiredResources.Count; r++, i++)
         {
-            enoughResources = enoughResources && slotsOrdered[i].BindTo(resource.Enemy.RequiredResources[r]);
+            enoughResources = slotsOrdered[i].BindTo(resource.Enemy.RequiredResources[r]) && enoughResources;
         }
 
         CollectButton.interactable = enoughResources && !_requesting;

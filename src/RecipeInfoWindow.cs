@@ -19,7 +19,7 @@ public class RecipeInfoWindow : BaseWindow
     {
         base.Awake();
         Instance = this;
-        slots = GetComponentsInChildren<RecipeInfoSlot>();
+        slots = GetComponentsInChildren<RecipeInfoSlot>(true);
     }
 
     public void Close()

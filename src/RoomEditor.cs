@@ -189,7 +189,7 @@ public class RoomEditor : Singleton<RoomEditor>
                 Debug.LogError("Can't remove bought workbench");
                 throw new Exception("can't remove bought workbench");
             }
-            currentRoom.RemoveItemInfoAndDestroy(currentDecoration);
+            currentRoom.RemoveWorkbenchAndDestroy((WorkbenchBehaviour) currentDecoration);
         }
         else
         {

@@ -60,6 +60,7 @@ public static class RuntimePooler
         }
 
         go.transform.SetParent(parent, false);
+        go.transform.SetAsLastSibling();
         go.SetActive(true);
         _givenObjects[go.GetInstanceID()] = pool;
         return go;

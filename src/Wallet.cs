@@ -138,6 +138,10 @@ public class Wallet
     public static void ResetItems(List<ItemData> c)
     {
         Resources.Clear();
+        foreach (var val in resourcesBehaviours.Values)
+        {
+            val.Value = 0;
+        }
         foreach (var curr in c)
         {
             Resources.Add(curr.resourceId, curr);

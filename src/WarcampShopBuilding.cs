@@ -133,6 +133,7 @@ public class WarcampShopBuilding : MonoBehaviour
             }
             else
             {
+                requiredRes.gameObject.SetActive(true);
                 var myValue  = Wallet.GetResource(_resource.ResourcePrice[i].resource.ResourceId).amount;
                 var reqValue = _resource.ResourcePrice[i];
 

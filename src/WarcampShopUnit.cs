@@ -88,6 +88,7 @@ public class WarcampShopUnit : MonoBehaviour
 			if (index >= _resource.ResourcesToTrain.Count)
 				r.gameObject.SetActive(false);
 			else {
+				r.gameObject.SetActive(true);
 				var current = Wallet.GetResource(_resource.ResourcesToTrain[index].resource.ResourceId, true).amount;
 				r.Setup(_resource.ResourcesToTrain[index], current);
 			}

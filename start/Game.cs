@@ -96,7 +96,12 @@ namespace LastHero.Start
         // Taps a named button or object: its click handlers, else a press and release at its place on screen.
         public void Tap(string name)
         {
-            var go = Find(name) ?? throw new ArgumentException("Nothing named " + name + " is on screen");
+            Tap(Find(name) ?? throw new ArgumentException("Nothing named " + name + " is on screen"));
+        }
+
+        // Taps one object of several alike (an entry of a list).
+        public void Tap(GameObject go)
+        {
             var handlers = go.GetComponents<IPointerClickHandler>();
             if (handlers.Length > 0)
             {
@@ -127,6 +132,7 @@ namespace LastHero.Start
         public void Press(float x, float y)
         {
             Input.HostSetMouse(new Vector3(x, y), true);
+            Pointer<IPointerDownHandler>(x, y, (handler, data) => handler.OnPointerDown(data));
             Frames(1);
         }
 
@@ -139,7 +145,25 @@ namespace LastHero.Start
         public void Release(float x, float y)
         {
             Input.HostSetMouse(new Vector3(x, y), false);
+            Pointer<IPointerUpHandler>(x, y, (handler, data) => handler.OnPointerUp(data));
             Frames(1);
+        }
+
+        // The event system's press and release: with no raycasts in the stand-in, every pointer handler on screen gets them.
+        static void Pointer<T>(float x, float y, Action<T, PointerEventData> send)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = new Vector2(x, y) };
+            foreach (var handler in Object.FindObjectsOfType<MonoBehaviour>().OfType<T>())
+            {
+                try
+                {
+                    send(handler, data);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         static Vector3 ScreenPoint(Vector3 world)
@@ -152,7 +176,8 @@ namespace LastHero.Start
         public string Screen()
         {
             var text = new StringBuilder();
-            var windows = Object.FindObjectsOfType<BaseWindow>().OrderBy(w => w.name).ToList();
+            // A closed window that stays active (slid off screen) is not shown.
+            var windows = Object.FindObjectsOfType<BaseWindow>().Where(w => w.Stage != BaseWindow.ShowStage.Closed).OrderBy(w => w.name).ToList();
             foreach (var window in windows)
             {
                 text.AppendLine("[" + window.name + "]");

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using TMPro;
 using Tutorial;
 using UI.Windows.Dialog;
 using UnityEngine;
@@ -101,6 +102,14 @@ namespace LastHero.Start
         {
             var button = Button(name, parent, onClick);
             button.gameObject.AddComponent<TutorialButtonMarker>().Marker = name;
+            return button;
+        }
+
+        // A game button with its label (a price, "Collect"...): a BasicButtonBehaviour and its text <name>Text.
+        public static BasicButtonBehaviour TextButton(string name, Transform parent)
+        {
+            var button = Add<BasicButtonBehaviour>(parent, name);
+            button.Set("_buttonTextTMP", Add<TextMeshProUGUI>(button.transform, name + "Text"));
             return button;
         }
 

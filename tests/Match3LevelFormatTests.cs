@@ -1,5 +1,8 @@
+using System.IO;
+using System.Linq;
 using MiriZa.Match3.LevelConfiguration;
 using Newtonsoft.Json;
+using UnityEngine;
 using Xunit;
 
 public class Match3LevelFormatTests
@@ -34,5 +37,16 @@ public class Match3LevelFormatTests
         Assert.Equal(1, level.GetStarsCount(300));
         Assert.Equal(2, level.GetStarsCount(600));
         Assert.Equal(3, level.GetStarsCount(1000));
+    }
+
+    // Match3SceneManager draws one of levels 1 to 16 of pack 1.
+    [Fact]
+    public void TheShippedConfigHoldsEveryLevelThePackOneDrawCanPickWithACellPerSquare()
+    {
+        var text = File.ReadAllText(Path.Combine(PlayerLoop.ResourcesPath, "Match3Config", "NewConfig.json"));
+        var levels = JsonConvert.DeserializeObject<NewConfig>(text).Packs[1].Levels;
+
+        Assert.Equal(Enumerable.Range(1, 16), levels.Keys.OrderBy(k => k));
+        Assert.All(levels.Values, level => Assert.Equal(level.Size.x * level.Size.y, level.CellInfos.Count(c => c.Raw.Length == CellInfo.SIZE)));
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using GameServer;
 using LastHero.Network;
 using LastHero.Start;
@@ -21,6 +22,9 @@ public sealed class Session : IDisposable
     // prepare sets the server's switches before the game starts.
     public Session(bool serverUp = true, Action<Server> prepare = null)
     {
+        // a new start of the app: the statics it keeps between scenes start over
+        typeof(PalaceLevelupManager).GetField("_lastLevel", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
+        typeof(Palace).GetField("_constructorData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Server = new Server(FreePort());
         prepare?.Invoke(Server);
         Server.Log = line =>

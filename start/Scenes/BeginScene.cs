@@ -33,6 +33,7 @@ namespace LastHero.Start
             manager.Set("_dbSyncManager", Kit.Add<DatabaseSyncManager>(root, "DatabaseSyncManager"));
             manager.Set("_adsManager", Kit.Add<ADSManager>(root, "ADSManager"));
             Kit.Add<PushManager>(root, "PushManager");
+            Kit.Add<AudioMixerManager>(root, "AudioMixerManager").Fill();
             Kit.Add<EventSystem>(root, "EventSystem");
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TMPro;
 using UI.Valuables;
 using UnityEngine;
@@ -5,27 +6,74 @@ using UnityEngine.UI;
 
 namespace LastHero.Start
 {
-    // Scene "PalaceScene" as the host builds it: its manager, the cameras, the HUD and the main window.
+    // Scene "PalaceScene" as the host builds it: its manager, the cameras, the palace, the HUD and the windows.
     public static class PalaceScene
     {
         public static void Build()
         {
             Kit.Obj("PalaceSceneManager", null, typeof(PalaceSceneManager));
-            Cameras();
+            World(Cameras());
             Valuables(Kit.Canvas("HUD"));
             var ui = Kit.Canvas("UI");
             MainWindow(ui);
+            PalaceWindows.Build(ui);
             PalaceEconomy.Build(ui);
             CommonWindows.Build();
         }
 
         // The world camera (tag WorldCamera, looking at the scene from z = -10) and the UI camera (tag UICamera).
-        public static void Cameras()
+        public static Camera Cameras()
         {
             var world = Kit.Obj("WorldCamera", null, typeof(Camera));
             world.tag = "WorldCamera";
             world.transform.position = new Vector3(0f, 0f, -10f);
             Kit.Obj("UICamera", null, typeof(Camera)).tag = "UICamera";
+            return world.GetComponent<Camera>();
+        }
+
+        // The palace at the origin, built from the server's rooms by the palace editor, and what looks at it, walks
+        // in it and edits it. The camera starts zoomed out over the ground floor and keeps its view inside the palace's
+        // cell limits with a margin; its zoom anchors are the half-heights of the view (orthographic sizes) that show
+        // a room, a bit more, two rooms and six rooms across the 9:16 screen.
+        static void World(Camera camera)
+        {
+            var settings = Content.Get<PalaceSettingsItem>("PalaceSettings");
+            camera.orthographicSize = 12f;
+            camera.transform.position = new Vector3(0f, 8f, -10f);
+            var view = camera.gameObject.AddComponent<WorldCamera>();
+            view.Settings = settings;
+            view.LeftBottomMaxScreenPoint = new Vector2(-16f, -4f);
+            view.RightTopMaxScreenPoint = new Vector2(16f, 30f);
+            view.ZoomAnchors = new[]
+            {
+                Anchor(AnchorType.Room, 4f), Anchor(AnchorType.BiggerThanOneRoom, 5.5f),
+                Anchor(AnchorType.TwoRooms, 8f), Anchor(AnchorType.SixRooms, 12f)
+            };
+            Kit.Obj("TouchManager", null, typeof(TouchManager));
+            Kit.Obj("CameraNavigationManager", null, typeof(CameraNavigationManager));
+
+            var pooler = Kit.Obj("Pooler", null, typeof(Pooler)).GetComponent<Pooler>();
+            foreach (var type in PalacePrefabs.Pools)
+            {
+                pooler.Pools.Add(new Pooler.PoolEntry { Type = type, Prefab = Prefabs.Get("Pool." + type) });
+            }
+
+            var palace = Kit.Obj("Palace", null, typeof(PalaceBehaviour)).GetComponent<PalaceBehaviour>().Fill();
+            palace.Set("_visitorPrefabs", new[] { Prefabs.Get("Character.Visitor") });
+            palace.Set("_specialCharacters", new List<GameObject> { Prefabs.Get("Character.Ilya") });
+            Kit.Obj("PalaceEditor", null, typeof(PalaceEditorNetwork)).GetComponent<PalaceEditorNetwork>()
+                .Set("_palaceSettings", settings).Set("_roomButtonPrefab", Prefabs.Get("RoomButton"));
+            Kit.Obj("PathFinder", null, typeof(PathFinder)).GetComponent<PathFinder>().Settings = settings;
+            var editor = Kit.Obj("RoomEditor", null, typeof(RoomEditor)).GetComponent<RoomEditor>().Fill();
+            editor.GridTileOk = new Color(0.3f, 0.9f, 0.3f, 0.5f);
+            editor.GridTileBusy = new Color(0.9f, 0.3f, 0.3f, 0.5f);
+            Kit.Obj("PalaceLevelupManager", null, typeof(PalaceLevelupManager));
+            Kit.Obj("VisitorsHelper", null, typeof(VisitorsHelper));
+        }
+
+        static AnchorEntry Anchor(AnchorType type, float size)
+        {
+            return new AnchorEntry { AnchorType = type, AnchorOrtoSize = size };
         }
 
         // Gold, crystals and level; the bars of exp and mood; the panels that slide out at the left on a change.
@@ -62,7 +110,8 @@ namespace LastHero.Start
             return panel;
         }
 
-        // The palace's main window: navigation to the other scenes, the shops, the storage, the editor and the market.
+        // The palace's main window: navigation to the other scenes, the shops, the storage (and its fill bar), the editor
+        // and the market.
         public static MainPalaceWindow MainWindow(Transform parent)
         {
             var window = Kit.Window<MainPalaceWindow>("MainPalaceWindow", parent);
@@ -76,6 +125,10 @@ namespace LastHero.Start
             Kit.MarkedButton("PalaceEditorButton", root, window.PalaceEditorClick);
             Kit.MarkedButton("SettingsButton", root, window.SettingsButtonPressed);
             window.Set("_marketButton", Kit.Add<BasicButtonBehaviour>(root, "MarketButton"));
+            var bar = Kit.Add<ResourceStorageBar>(root, "ResourceStorageBar");
+            bar.CanOpenWindow = true;
+            bar.Progress = Kit.Add<Image>(bar.transform, "StorageBarProgress");
+            bar.CountText = Kit.Add<Text>(bar.transform, "StorageBarCount");
             NavigationTape(root);
             return window;
         }

@@ -581,11 +581,15 @@ namespace UnityEngine
         internal static void Reset()
         {
             DeferDepth = 0;
-            foreach (var go in GameObjects.ToArray())
+            // OnDestroy may create objects (e.g. an event dispatcher): destroy until none is left
+            while (GameObjects.Exists(go => !go.IsDestroyed))
             {
-                if (!go.IsDestroyed && (object)go.transform.parent == null)
+                foreach (var go in GameObjects.ToArray())
                 {
-                    DestroyGameObject(go);
+                    if (!go.IsDestroyed && (object)go.transform.parent == null)
+                    {
+                        DestroyGameObject(go);
+                    }
                 }
             }
             foreach (var coroutine in Coroutines)

@@ -50,7 +50,6 @@ namespace MiriZa.Match3
                 ParticlesToPlay[i].Play();
             }
             
-            IBoard.Instance.Goals.DoCountNegative(data,1);
         }
 
         private System.Collections.IEnumerator FinishRoutine()
