@@ -23,6 +23,24 @@ public class GameHelpersTests
     }
 
     [Fact]
+    public void PoolerHandsBackAReturnedObjectBeforeMakingANewOne()
+    {
+        using (var session = new Session())
+        {
+            session.WaitFor("PalaceScene");
+
+            var first = Pooler.Spawn(PoolType.UniqueRoomLockInfo);
+            Pooler.Return(PoolType.UniqueRoomLockInfo, first);
+            var again = Pooler.Spawn(PoolType.UniqueRoomLockInfo);
+            var second = Pooler.Spawn(PoolType.UniqueRoomLockInfo);
+
+            Assert.Same(first, again);
+            Assert.True(again.activeSelf);
+            Assert.NotSame(again, second);
+        }
+    }
+
+    [Fact]
     public void ValueDelegateTellsItsListenersOfChangesUntilTheirOwnerIsGone()
     {
         PlayerLoop.Reset();
