@@ -220,7 +220,7 @@ public class PathFinder : Singleton<PathFinder>
                 character.Hide((int)DRAW_ORDER.GARDEN);
                 characterInGarden = true;
             }
-            else if (characterRoom.Id != workbench.Id)
+            else if (characterRoom.Id != workbenchRoom.Id)
             {
                 path.Enqueue(new PathNode(nearestDoor.GetPointWait()));
                 path.Enqueue(new PathNodeSwitch(nearestDoor.GetPointSwitchOuter(), (int)DRAW_ORDER.WORKER_IN_ROOM));

@@ -19,13 +19,17 @@ public sealed class Session : IDisposable
     readonly string _data = Path.Combine(Path.GetTempPath(), "lasthero-test-" + Guid.NewGuid().ToString("N"));
     readonly List<string> _requests = new List<string>();
 
-    // prepare sets the server's switches before the game starts.
-    public Session(bool serverUp = true, Action<Server> prepare = null)
+    // prepare sets the server's switches before the game starts. The account has finished the tutorial unless newAccount.
+    public Session(bool serverUp = true, Action<Server> prepare = null, bool newAccount = false)
     {
         // a new start of the app: the statics it keeps between scenes start over
         typeof(PalaceLevelupManager).GetField("_lastLevel", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
         typeof(Palace).GetField("_constructorData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Server = new Server(FreePort());
+        if (!newAccount)
+        {
+            Server.Account.parameters["tutComplete"] = "1";
+        }
         prepare?.Invoke(Server);
         Server.Log = line =>
         {

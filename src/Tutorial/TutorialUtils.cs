@@ -50,6 +50,7 @@ namespace Tutorial
     {
       var hero = UniformItemDatabase.GetHeroes().First(h => h.Order == heroIndex);
       var haveEnough = Heroes.GetHeroesCount(hero.ResourceId) >= heroCount;
+      Assert("heroes >= " + heroCount, haveEnough);
     }
 
     public static void AssertWarcamp(int partCount)

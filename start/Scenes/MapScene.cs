@@ -21,6 +21,7 @@ namespace LastHero.Start
             var ui = Kit.Canvas("UI");
             MainWindow(ui);
             MapWindows.Build(ui);
+            TutorialOverlay.Build(ui);
             CommonWindows.Build();
         }
 

@@ -38,6 +38,8 @@ namespace LastHero.Start
             {
                 var ilya = Character("Character.Ilya");
                 ilya.AddComponent<TutorialCharacterMarker>().Marker = "Ilya";
+                // Not a buyer: no request balloon.
+                ilya.GetComponent<VisitorBehaviour>().Set("_requestBalloon", null);
                 return ilya;
             });
             Prefabs.Register("StorageItemButton", StorageItemButton);

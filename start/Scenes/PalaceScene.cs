@@ -18,6 +18,8 @@ namespace LastHero.Start
             MainWindow(ui);
             PalaceWindows.Build(ui);
             PalaceEconomy.Build(ui);
+            PalaceWorkshop.Build(ui);
+            TutorialOverlay.Build(ui);
             CommonWindows.Build();
         }
 

@@ -19,6 +19,7 @@ namespace LastHero.Start
             BuildingShop(ui);
             UnitShop(ui);
             HeroInfoWindowBuilder.Build(ui);
+            TutorialOverlay.Build(ui);
             CommonWindows.Build();
         }
 

@@ -61,9 +61,9 @@ namespace GameServer
             };
             _routes["workbench/{id}/visualize"] = call =>
             {
+                // The client sends the new visualized total (what it had plus what a visitor bought).
                 var bench = Workbench(call.Id);
-                var visualized = Math.Min(Gold(bench), bench.visualizedReward.amount + call.Long("amount"));
-                bench.visualizedReward = new CurrencyAmount(Currency.GOLD, visualized);
+                bench.visualizedReward = new CurrencyAmount(Currency.GOLD, Math.Min(Gold(bench), call.Long("amount")));
                 return bench;
             };
             _routes["workbench/{id}/collect"] = call =>
