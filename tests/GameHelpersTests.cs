@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Utility;
 using Xunit;
+using static Ids;
 
 // The game's own helpers that the jobs rest on.
 public class GameHelpersTests
@@ -13,7 +14,7 @@ public class GameHelpersTests
         using (var session = new Session())
         {
             session.WaitFor("PalaceScene");
-            var wheat = UniformItemDatabase.GetResource("229b2ecc-e773-d1d4-698b-de7458f421f1");
+            var wheat = UniformItemDatabase.GetResource(Wheat);
 
             var json = JsonConvert.SerializeObject(new List<ResourceItem> { wheat });
 

@@ -9,6 +9,7 @@ using Network.Data.Warcamp;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Ids;
 
 // The map scene's jobs, from the palace's map button on.
 public class MapTests
@@ -74,7 +75,7 @@ public class MapTests
 
             Assert.True(session.WaitUntil(() => Game.Find("Chest.Wooden(Clone)") != null));
             Assert.True(session.WaitUntil(() => Game.Find("Map.BattleTimer(Clone)") == null));
-            Assert.Equal(50 - 17, Amount(session.Server.Account, Currency.CRYSTAL));
+            Assert.Equal(50 - 17, Economy.Amount(session.Server.Account, Currency.CRYSTAL));
             Assert.Equal(50 - 17, Wallet.Get(Currency.CRYSTAL));
         }
     }
@@ -106,11 +107,11 @@ public class MapTests
             var account = session.Server.Account;
             Assert.Null(account.heroes.Single().missionId);
             Assert.Equal(1, account.missions.Single(m => m.groupId == Mission1).timesComplete);
-            var won = new[] { Gain("Gold", Amount(account, Currency.GOLD) - 500), Gain("Crystals", Amount(account, Currency.CRYSTAL) - 50) }
+            var won = new[] { Gain("Gold", Economy.Amount(account, Currency.GOLD) - 500), Gain("Crystals", Economy.Amount(account, Currency.CRYSTAL) - 50) }
                 .Concat(account.walletItems.Select(i => Gain(Name(i.resourceId), i.amount - (i.resourceId == Wheat ? 5 : 0))))
                 .Where(line => line != null);
             Assert.Equal(won.OrderBy(line => line), shown.OrderBy(line => line));
-            Assert.Equal(Amount(account, Currency.GOLD), Wallet.Get(Currency.GOLD));
+            Assert.Equal(Economy.Amount(account, Currency.GOLD), Wallet.Get(Currency.GOLD));
             Assert.Null(Game.Find("Chest.Wooden(Clone)"));
         }
     }
@@ -211,13 +212,13 @@ public class MapTests
             Assert.True(session.WaitUntil(() => Game.Find("Chest.Wooden(Clone)") != null));
             session.Game.Tap("Mission1");
             Assert.True(session.WaitUntil(() => Game.Find("BonusVideoButton") != null));
-            var gold = Amount(session.Server.Account, Currency.GOLD);
+            var gold = Economy.Amount(session.Server.Account, Currency.GOLD);
 
             session.Game.Tap("BonusVideoButton");
 
             Assert.True(session.WaitUntil(() => Game.Find("BonusTaken") != null));
             Assert.False(session.Server.Account.missions.Single(m => m.groupId == Mission1).haveBonusChest);
-            Assert.True(Amount(session.Server.Account, Currency.GOLD) > gold);
+            Assert.True(Economy.Amount(session.Server.Account, Currency.GOLD) > gold);
             Assert.NotEqual("0", Text("RewardsLeft"));
         }
     }
@@ -241,24 +242,8 @@ public class MapTests
         }
     }
 
-    // Seeds the server's account, boots, and goes from the palace to the map.
-    static Session OnMap(Action<Account> seed = null)
-    {
-        var session = new Session(prepare: server => seed?.Invoke(server.Account));
-        session.WaitFor("PalaceScene");
-        session.Game.Tap("MapButton");
-        session.WaitFor("MapScene");
-        return session;
-    }
+    static Session OnMap(Action<Account> seed = null) => Session.Goto("MapButton", "MapScene", seed);
 
-    const string Mission1 = "75095339-86ee-5264-a25c-6fa1e700b789";
-    const string Mission2 = "4664c290-b8b4-5724-9bda-782b23e585b8";
-    const string Mission3 = "9f874106-146d-51bc-b081-42b399aecba9";
-    const string Mission4 = "19e21b4f-d232-593d-8d2b-6f926e75eebe";
-    const string GoldenChest = "ca97d27f-e697-52d9-b37e-51e9577125a3";
-    const string Fistman = "9cccc090-2ff4-5682-8d55-93882823d365";
-    const string Wheat = "229b2ecc-e773-d1d4-698b-de7458f421f1";
-    const string Flour = "aed0d7d4-6673-5210-9198-58179d358d70";
     static readonly Color Green = new Color(0.39f, 0.63f, 0.09f, 1);
     static readonly Color Red = new Color(0.85f, 0.44f, 0.29f, 1);
 
@@ -276,10 +261,6 @@ public class MapTests
         account.missions.Single(m => m.groupId == Mission1).timeComplete = DateTime.UtcNow.AddSeconds(seconds);
     }
 
-    static long Amount(Account account, Currency currency)
-    {
-        return account.wallet.Single(c => c.name == currency).amount;
-    }
 
     static string Name(string resourceId)
     {

@@ -3,6 +3,7 @@ using LastHero.Start;
 using UI.Valuables;
 using UnityEngine;
 using Xunit;
+using static Ids;
 
 // The palace editor: buying a room on a free cell, placing a forced unique room, enabling one, moving a room.
 public class PalaceEditorTests
@@ -72,7 +73,7 @@ public class PalaceEditorTests
     [Fact]
     public void AnOpenedUniqueRoomMustBePlacedFromTheRoomAddWindow()
     {
-        using (var session = PalacePlay.Open(account => account.missions.Single(m => m.groupId == PalacePlay.Mission2).timesComplete = 1))
+        using (var session = PalacePlay.Open(account => account.missions.Single(m => m.groupId == Mission2).timesComplete = 1))
         {
             PalacePlay.Expect(session, () => Game.Find("PlaceRoomButton") != null);
             Assert.Contains("RoomDescription: Keeps your goods. More room, more storage.", session.ScreenLines());
@@ -84,7 +85,7 @@ public class PalaceEditorTests
             PalacePlay.Expect(session, () => PalaceBehaviour.Instance.GetRoomBehaviour(3, 0) != null);
             Assert.NotNull(PalaceBehaviour.Instance.GetRoomBehaviour(3, 0).GetComponent<UniqueRoomBehaviour>());
             PalacePlay.Expect(session, () => !session.ScreenLines().Contains("[PalaceEditorWindow]"));
-            Assert.Equal(PalacePlay.StorageRoom, session.Server.Account.rooms.Single(r => r.position.Equals(new IVector2(3, 0))).resourceId);
+            Assert.Equal(StorageRoom, session.Server.Account.rooms.Single(r => r.position.Equals(new IVector2(3, 0))).resourceId);
         }
     }
 
@@ -93,14 +94,14 @@ public class PalaceEditorTests
     {
         using (var session = PalacePlay.Open(account =>
         {
-            account.missions.Single(m => m.groupId == PalacePlay.Mission2).timesComplete = 1;
-            PalacePlay.AddRoom(account, PalacePlay.StorageRoom, -2, 0, false);
+            account.missions.Single(m => m.groupId == Mission2).timesComplete = 1;
+            PalacePlay.AddRoom(account, StorageRoom, -2, 0, false);
         }))
         {
             var open = PalaceBehaviour.Instance.GetRoomBehaviour(-2, 0).GetComponentsInChildren<Transform>(true).Single(t => t.name == "Open");
             PalacePlay.Expect(session, () => open.gameObject.activeSelf);
             Assert.Contains("POST /lasthero/user/1.0/palace/room/enable 200", session.Requests);
-            Assert.True(session.Server.Account.rooms.Single(r => r.resourceId == PalacePlay.StorageRoom).enabled);
+            Assert.True(session.Server.Account.rooms.Single(r => r.resourceId == StorageRoom).enabled);
         }
     }
 
@@ -117,7 +118,7 @@ public class PalaceEditorTests
             PalacePlay.Expect(session, () => PalaceBehaviour.Instance.GetRoomBehaviour(0, 1) != null);
             Assert.Equal(new Vector3(0f, 3.3f), PalaceBehaviour.Instance.GetRoomBehaviour(0, 1).transform.position);
             Assert.Null(PalaceBehaviour.Instance.GetRoomBehaviour(-1, 0));
-            Assert.Equal(new IVector2(0, 1), session.Server.Account.rooms.Single(r => r.id == PalacePlay.SimpleRoom).position);
+            Assert.Equal(new IVector2(0, 1), session.Server.Account.rooms.Single(r => r.id == SimpleRoom).position);
         }
     }
 }

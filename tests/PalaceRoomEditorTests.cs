@@ -5,6 +5,7 @@ using LastHero.Start;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Ids;
 
 // Furnishing a room: the decoration shop, the workbench shop and the room editor.
 public class PalaceRoomEditorTests
@@ -73,7 +74,7 @@ public class PalaceRoomEditorTests
     [Fact]
     public void ShopItemGoesToAChosenRoomInTheRoomEditor()
     {
-        using (var session = PalacePlay.Open(account => PalacePlay.AddDecoration(account, null, PalacePlay.Table, 0, 0)))
+        using (var session = PalacePlay.Open(account => PalacePlay.AddDecoration(account, null, Table, 0, 0)))
         {
             OpenShop(session, "DecorationShopButton");
             var screen = session.ScreenLines();
@@ -102,7 +103,7 @@ public class PalaceRoomEditorTests
         using (var session = PalacePlay.Open(account =>
         {
             AtLevel2(account);
-            table = PalacePlay.AddDecoration(account, PalacePlay.SimpleRoom, PalacePlay.Table, 0, 0);
+            table = PalacePlay.AddDecoration(account, Ids.SimpleRoom, Table, 0, 0);
         }))
         {
             EditTheItemAt00(session);
@@ -128,11 +129,11 @@ public class PalaceRoomEditorTests
             session.Game.Tap("RoomEditorAcceptLayoutButton");
             PalacePlay.Expect(session, () => session.Requests.Contains("GET /lasthero/user/1.0/palace/mood 200"));
             var account = session.Server.Account;
-            var room = account.rooms.Single(r => r.id == PalacePlay.SimpleRoom);
+            var room = account.rooms.Single(r => r.id == Ids.SimpleRoom);
             Assert.Equal("9035e8fc-8732-51ba-8e0f-b5576f1f5760", room.color);
             Assert.Equal("e6838eb7-3e35-5718-a6a6-bc44e3f07578", room.wallpaper);
             Assert.True(account.decorations.Single(d => d.id == table.id).inStorage);
-            Assert.Contains(account.decorations, d => d.roomId == PalacePlay.SimpleRoom && d.position.Equals(new IVector2(3, 0)));
+            Assert.Contains(account.decorations, d => d.roomId == Ids.SimpleRoom && d.position.Equals(new IVector2(3, 0)));
             Assert.Equal(450, Gold(session));
             Assert.Contains("POST /lasthero/user/1.0/palace/room 200", session.Requests);
         }
@@ -141,7 +142,7 @@ public class PalaceRoomEditorTests
     [Fact]
     public void AnItemCannotStandOnAnotherNorFloatAboveTheFloor()
     {
-        using (var session = PalacePlay.Open(account => PalacePlay.AddDecoration(account, PalacePlay.SimpleRoom, PalacePlay.Table, 3, 0)))
+        using (var session = PalacePlay.Open(account => PalacePlay.AddDecoration(account, Ids.SimpleRoom, Table, 3, 0)))
         {
             OpenShop(session, "DecorationShopButton");
             // The bench comes where the table stands.
@@ -173,7 +174,7 @@ public class PalaceRoomEditorTests
             session.Game.Tap("RoomEditorAcceptItemButton");
             PalacePlay.Expect(session, () => session.Requests.Contains("POST /lasthero/user/1.0/palace/room 200"));
             Assert.Contains("POST /lasthero/user/1.0/palace/workbench/buyandplace 200", session.Requests);
-            Assert.Equal(PalacePlay.SimpleRoom, session.Server.Account.workbenches.Single().roomId);
+            Assert.Equal(Ids.SimpleRoom, session.Server.Account.workbenches.Single().roomId);
             Assert.Equal(400, Gold(session));
             Assert.Same(workbench, SimpleRoom.GetAllWorkbenches().Single());
             PalacePlay.Expect(session, () => !session.ScreenLines().Contains("[RoomEditorWindow]"));
@@ -204,8 +205,8 @@ public class PalaceRoomEditorTests
     {
         using (var session = PalacePlay.Open(account =>
         {
-            PalacePlay.AddDecoration(account, PalacePlay.SimpleRoom, PalacePlay.Table, 0, 0);
-            PalacePlay.AddWorkbench(account, PalacePlay.SimpleRoom, PalacePlay.Mill, 3, 0);
+            PalacePlay.AddDecoration(account, Ids.SimpleRoom, Table, 0, 0);
+            PalacePlay.AddWorkbench(account, Ids.SimpleRoom, Ids.Mill, 3, 0);
         }))
         {
             EditTheItemAt00(session);

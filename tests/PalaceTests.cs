@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Ids;
 
 // The palace as the player sees it: built from the server's rooms, looked around, levelled up, its storage, its HUD.
 public class PalaceTests
@@ -21,8 +22,8 @@ public class PalaceTests
     {
         using (var session = PalacePlay.Open(account =>
         {
-            PalacePlay.AddDecoration(account, PalacePlay.SimpleRoom, PalacePlay.Door, 0, 0);
-            PalacePlay.AddWorkbench(account, PalacePlay.SimpleRoom, PalacePlay.Mill, 3, 0);
+            PalacePlay.AddDecoration(account, SimpleRoom, Door, 0, 0);
+            PalacePlay.AddWorkbench(account, SimpleRoom, Mill, 3, 0);
         }))
         {
             var palace = PalaceBehaviour.Instance;
@@ -148,7 +149,7 @@ public class PalaceTests
     [Fact]
     public void DoubleTapOnALockedUniqueRoomTellsHowItOpens()
     {
-        using (var session = PalacePlay.Open(account => PalacePlay.AddRoom(account, PalacePlay.StorageRoom, -2, 0, false)))
+        using (var session = PalacePlay.Open(account => PalacePlay.AddRoom(account, StorageRoom, -2, 0, false)))
         {
             var storage = PalaceBehaviour.Instance.GetRoomBehaviour(-2, 0);
             Assert.True(storage.GetComponentsInChildren<Transform>(true).Single(t => t.name == "Locked").gameObject.activeSelf);
@@ -186,12 +187,6 @@ public class PalaceTests
 static class PalacePlay
 {
     // The seed's simple room and the content's ids (src/Content/Palace.json).
-    public const string SimpleRoom = "00000003-0000-4000-8000-000000000000";
-    public const string Door = "61cd8a1c-ccbf-5755-a7f5-39a9b8b3b8b6";
-    public const string Table = "e1e5a66b-7a52-5bf2-ab32-45fb5b43a603";
-    public const string Mill = "025ba460-40c9-5b61-b355-46e8b60ea22a";
-    public const string StorageRoom = "fd6d2025-433e-5b50-a53e-d71d27272f6e";
-    public const string Mission2 = "4664c290-b8b4-5724-9bda-782b23e585b8";
 
     // The palace scene, loaded for the account as prepared, and built.
     public static Session Open(Action<Account> prepare = null)

@@ -45,6 +45,16 @@ public sealed class Session : IDisposable
         Game = Game.Boot(Server.ConfigUrl, _data);
     }
 
+    // Boots for the account as prepared, then taps the way from the palace to a scene.
+    public static Session Goto(string button, string scene, Action<Account> prepare = null)
+    {
+        var session = new Session(prepare: server => prepare?.Invoke(server.Account));
+        session.WaitFor("PalaceScene");
+        session.Game.Tap(button);
+        session.WaitFor(scene);
+        return session;
+    }
+
     // "METHOD path status" of each request the server answered, in order.
     public List<string> Requests
     {
@@ -105,4 +115,25 @@ public sealed class Session : IDisposable
         listener.Stop();
         return port;
     }
+}
+
+// The content's ids the tests use (src/Content/*.json, and the seed's simple room).
+static class Ids
+{
+    public const string Wheat = "229b2ecc-e773-d1d4-698b-de7458f421f1";
+    public const string Flour = "aed0d7d4-6673-5210-9198-58179d358d70";
+    public const string Fistman = "9cccc090-2ff4-5682-8d55-93882823d365";
+    public const string Arena = "ef43dab2-6a26-541d-bc0b-2a6478f5f781";
+    public const string ShootingRange = "faff717a-2262-512b-88ba-d989250d2787";
+    public const string Mission1 = "75095339-86ee-5264-a25c-6fa1e700b789";
+    public const string Mission2 = "4664c290-b8b4-5724-9bda-782b23e585b8";
+    public const string Mission3 = "9f874106-146d-51bc-b081-42b399aecba9";
+    public const string Mission4 = "19e21b4f-d232-593d-8d2b-6f926e75eebe";
+    public const string GoldenChest = "ca97d27f-e697-52d9-b37e-51e9577125a3";
+    public const string SimpleRoom = "00000003-0000-4000-8000-000000000000";
+    public const string Door = "61cd8a1c-ccbf-5755-a7f5-39a9b8b3b8b6";
+    public const string Table = "e1e5a66b-7a52-5bf2-ab32-45fb5b43a603";
+    public const string Mill = "025ba460-40c9-5b61-b355-46e8b60ea22a";
+    public const string StorageRoom = "fd6d2025-433e-5b50-a53e-d71d27272f6e";
+    public const string Chandelier = "e46a2dac-5512-56a7-9dc9-990e8807c594";
 }

@@ -8,6 +8,7 @@ using Network.Data.Warcamp;
 using TMPro;
 using UI.Windows.Dialog;
 using Xunit;
+using static Ids;
 
 // Issue 13: the tutorial of a new account, stage by stage in its scenes: its dialogs, its hints over the real buttons,
 // its progress kept on the server.
@@ -19,10 +20,6 @@ public class TutorialTests
         "firstmissionfinish", "wbcollectgold"
     };
 
-    const string Fistman = "9cccc090-2ff4-5682-8d55-93882823d365";
-    const string Arena = "ef43dab2-6a26-541d-bc0b-2a6478f5f781";
-    const string FlourId = "aed0d7d4-6673-5210-9198-58179d358d70";
-    const string Chandelier = "e46a2dac-5512-56a7-9dc9-990e8807c594";
 
     // The seed's new player: greeted, buys the first decoration (a chandelier) and levels up, builds a room, buys the mill,
     // crafts three flours, speeds them up with crystals and collects them, and goes to the map.
@@ -50,9 +47,9 @@ public class TutorialTests
             Assert.Equal(Stages.Take(7).Select(s => "tut_" + s), account.parameters.Keys);
             Assert.Equal(2, account.palace.level);
             Assert.Equal(4, account.rooms.Count);
-            Assert.Contains(account.decorations, d => d.resourceId == Chandelier && d.roomId == PalacePlay.SimpleRoom);
-            Assert.Equal(PalacePlay.Mill, account.workbenches.Single().resourceId);
-            Assert.Equal(3, account.walletItems.Single(i => i.resourceId == FlourId).amount);
+            Assert.Contains(account.decorations, d => d.resourceId == Chandelier && d.roomId == SimpleRoom);
+            Assert.Equal(Mill, account.workbenches.Single().resourceId);
+            Assert.Equal(3, account.walletItems.Single(i => i.resourceId == Ids.Flour).amount);
         }
     }
 
@@ -237,7 +234,7 @@ public class TutorialTests
     // The flour the palace stages craft: what a fistman's training and the first mission take.
     static void Flour(Account account, long amount)
     {
-        account.walletItems.Add(new ItemData { resourceId = FlourId, amount = amount, parameters = ItemData.ItemMap });
+        account.walletItems.Add(new ItemData { resourceId = Ids.Flour, amount = amount, parameters = ItemData.ItemMap });
     }
 
     // The palace's rooms and workbench as the palace stages leave them: a new room, the chandelier and the mill in the
@@ -245,7 +242,7 @@ public class TutorialTests
     static void Workshop(Account account)
     {
         PalacePlay.AddRoom(account, null, -2, 0, true);
-        PalacePlay.AddDecoration(account, PalacePlay.SimpleRoom, Chandelier, 3, 3);
-        PalacePlay.AddWorkbench(account, PalacePlay.SimpleRoom, PalacePlay.Mill, 3, 0);
+        PalacePlay.AddDecoration(account, SimpleRoom, Chandelier, 3, 3);
+        PalacePlay.AddWorkbench(account, SimpleRoom, Mill, 3, 0);
     }
 }

@@ -8,15 +8,11 @@ using Network.Data.Warcamp;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Ids;
 
 // Issue 11: the warcamp's HUD, buying buildings, training heroes and the heroes idling in the camp.
 public class WarcampTests
 {
-    const string Fistman = "9cccc090-2ff4-5682-8d55-93882823d365";
-    const string Arena = "ef43dab2-6a26-541d-bc0b-2a6478f5f781";
-    const string ShootingRange = "faff717a-2262-512b-88ba-d989250d2787";
-    const string Wheat = "229b2ecc-e773-d1d4-698b-de7458f421f1";
-    const string Flour = "aed0d7d4-6673-5210-9198-58179d358d70";
     const string Gold100 = "100 <sprite name=\"GOLD\">";
 
     [Fact]
@@ -141,14 +137,7 @@ public class WarcampTests
         }
     }
 
-    static Session InWarcamp(Action<Account> seed = null)
-    {
-        var session = new Session(prepare: server => seed?.Invoke(server.Account));
-        session.WaitFor("PalaceScene");
-        session.Game.Tap("WarcampButton");
-        session.WaitFor("WarcampScene");
-        return session;
-    }
+    static Session InWarcamp(Action<Account> seed = null) => Session.Goto("WarcampButton", "WarcampScene", seed);
 
     static WarcampPartData Part(string id)
     {

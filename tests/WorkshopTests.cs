@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Ids;
 
 // Crafting and trade in the palace: the workbench's queue, its workers, the visitors who buy and the bags to collect.
 public class WorkshopTests
@@ -35,7 +36,7 @@ public class WorkshopTests
             PalacePlay.Expect(session, () => Workshop.Bench.ResBox != null && session.ScreenLines().Contains("Crystals: 49"));
             session.Game.Tap(Workshop.Bench.ResBox.gameObject);
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("StorageBarCount: 4 / 50") && Workshop.Bench.WbData.queue.Count == 0);
-            Assert.Equal(1, session.Server.Account.walletItems.Single(i => i.resourceId == Workshop.Flour).amount);
+            Assert.Equal(1, session.Server.Account.walletItems.Single(i => i.resourceId == Flour).amount);
             Assert.Equal(49, session.Server.Account.wallet.Single(c => c.name == Currency.CRYSTAL).amount);
         }
     }
@@ -90,8 +91,8 @@ public class WorkshopTests
     {
         using (var session = Workshop.Open(account =>
         {
-            account.walletItems.Add(new ItemData { resourceId = Workshop.Flour, amount = 1, parameters = ItemData.ItemMap });
-            Workshop.OnlyVisitors(account, Workshop.Visitor(0, Workshop.Flour));
+            account.walletItems.Add(new ItemData { resourceId = Flour, amount = 1, parameters = ItemData.ItemMap });
+            Workshop.OnlyVisitors(account, Workshop.Visitor(0, Flour));
         }))
         {
             Workshop.TapVisitor(session, 0);
@@ -99,13 +100,13 @@ public class WorkshopTests
 
             session.Game.Tap("RefuseButton");
             PalacePlay.Expect(session, () => Game.Find("VisitorWindow") == null);
-            Assert.Equal(Workshop.Flour, session.Server.Account.visitors.Single(v => v.index == 0).resourceId);
+            Assert.Equal(Flour, session.Server.Account.visitors.Single(v => v.index == 0).resourceId);
 
             Workshop.TapVisitor(session, 0);
             session.Game.Tap("SellButton");
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("Gold: 507") && Game.Find("VisitorWindow") == null);
             Assert.Null(session.Server.Account.visitors.Single(v => v.index == 0).resourceId);
-            Assert.Equal(0, session.Server.Account.walletItems.Single(i => i.resourceId == Workshop.Flour).amount);
+            Assert.Equal(0, session.Server.Account.walletItems.Single(i => i.resourceId == Flour).amount);
         }
     }
 
@@ -224,14 +225,13 @@ public class WorkshopTests
 // The workshop tests' common steps: a mill in the seed's simple room (which gets a door), the visitors, the room entered.
 static class Workshop
 {
-    public const string Flour = "aed0d7d4-6673-5210-9198-58179d358d70";
 
     public static Session Open(Action<Account> prepare = null)
     {
         return PalacePlay.Open(account =>
         {
-            PalacePlay.AddDecoration(account, PalacePlay.SimpleRoom, PalacePlay.Door, 0, 0);
-            PalacePlay.AddWorkbench(account, PalacePlay.SimpleRoom, PalacePlay.Mill, 3, 0);
+            PalacePlay.AddDecoration(account, SimpleRoom, Door, 0, 0);
+            PalacePlay.AddWorkbench(account, SimpleRoom, Ids.Mill, 3, 0);
             account.workbenches.Last().lastCollectTime = DateTime.UtcNow;
             prepare?.Invoke(account);
         });
@@ -279,7 +279,7 @@ static class Workshop
     // The mill's reward not yet visualized, as the client counts it.
     public static long Reward(DateTime lastCollected, long visualized, bool repaired)
     {
-        return JsonConvert.DeserializeObject<WorkbenchData>("{id:'w',resourceId:'" + PalacePlay.Mill + "',isRepaired:" + repaired.ToString().ToLower()
+        return JsonConvert.DeserializeObject<WorkbenchData>("{id:'w',resourceId:'" + Ids.Mill + "',isRepaired:" + repaired.ToString().ToLower()
             + ",slots:2,level:2,visualizedReward:{name:'GOLD',amount:" + visualized + "},lastCollectTime:'" + lastCollected.ToString("o") + "',queue:[]}")
             .GetNotVisualizedReward().amount;
     }
