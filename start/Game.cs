@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using BestHTTP;
 using LastHero.Network;
 using TMPro;
 using UnityEngine;
@@ -65,6 +66,12 @@ namespace LastHero.Start
             {
                 PlayerLoop.RunFrame(FrameTime);
                 Thread.Sleep(1);
+                // the server answers within a frame of game time, however long it takes in real time
+                var waited = System.Diagnostics.Stopwatch.StartNew();
+                while (HTTPRequest.InFlight > 0 && waited.ElapsedMilliseconds < 5000)
+                {
+                    Thread.Sleep(1);
+                }
             }
         }
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using BestHTTP.Forms;
 using UnityEngine;
@@ -20,6 +21,11 @@ namespace BestHTTP
     public sealed class HTTPRequest : IEnumerator
     {
         private static readonly HttpClient Client = new HttpClient();
+
+        private static int _inFlight;
+
+        // Host side (not BestHTTP's): requests sent whose answer is not yet handed to the player loop.
+        public static int InFlight => Volatile.Read(ref _inFlight);
 
         private readonly Uri _uri;
         private readonly HTTPMethods _method;
@@ -71,6 +77,7 @@ namespace BestHTTP
                 message.Content = new FormUrlEncodedContent(_fields);
             }
 
+            Interlocked.Increment(ref _inFlight);
             Task.Run(async () =>
             {
                 HTTPResponse response = null;
@@ -88,6 +95,7 @@ namespace BestHTTP
                 }
 
                 PlayerLoop.Post(() => Finish(response));
+                Interlocked.Decrement(ref _inFlight);
             });
             return this;
         }
