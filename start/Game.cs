@@ -100,15 +100,22 @@ namespace LastHero.Start
                 .FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
 
-        // Taps a named button or object: its click handlers, else a press and release at its place on screen.
-        public void Tap(string name)
+        // Taps the nth active object of that name (1 the first), in the order they stand in the hierarchy, as a list shows
+        // them: its click handlers, else a press and release at its place on screen.
+        public void Tap(string name, int n = 1)
         {
-            Tap(Find(name) ?? throw new ArgumentException("Nothing named " + name + " is on screen"));
+            var named = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+                .SelectMany(root => root.GetComponentsInChildren<Transform>()).Where(t => t.name == name).ToList();
+            Tap(n >= 1 && n <= named.Count ? named[n - 1].gameObject : throw new ArgumentException("Nothing named " + name + (n > 1 ? " " + n : "") + " is on screen"));
         }
 
         // Taps one object of several alike (an entry of a list).
         public void Tap(GameObject go)
         {
+            if (!Reachable(go))
+            {
+                throw new ArgumentException(go.name + " can't be reached: the tutorial's blocker is over it, or its colliders are off");
+            }
             var handlers = go.GetComponents<IPointerClickHandler>();
             if (handlers.Length > 0)
             {
@@ -136,17 +143,35 @@ namespace LastHero.Start
             Frames(1);
         }
 
+        // The tutorial's blocker panel takes the pointer before the world does.
         public void Press(float x, float y)
         {
-            Input.HostSetMouse(new Vector3(x, y), true);
+            if (!Blocked())
+            {
+                Input.HostSetMouse(new Vector3(x, y), true);
+            }
             Pointer<IPointerDownHandler>(x, y, (handler, data) => handler.OnPointerDown(data));
             Frames(1);
         }
 
         public void Move(float x, float y)
         {
-            Input.HostSetMouse(new Vector3(x, y), true);
+            if (!Blocked())
+            {
+                Input.HostSetMouse(new Vector3(x, y), true);
+            }
             Frames(1);
+        }
+
+        // One frame of the mouse wheel.
+        public void Scroll(float delta)
+        {
+            if (!Blocked())
+            {
+                Input.HostSetAxis("Mouse ScrollWheel", delta);
+            }
+            Frames(1);
+            Input.HostSetAxis("Mouse ScrollWheel", 0f);
         }
 
         public void Release(float x, float y)
@@ -160,7 +185,7 @@ namespace LastHero.Start
         static void Pointer<T>(float x, float y, Action<T, PointerEventData> send)
         {
             var data = new PointerEventData(EventSystem.current) { position = new Vector2(x, y) };
-            foreach (var handler in Object.FindObjectsOfType<MonoBehaviour>().OfType<T>())
+            foreach (var handler in Object.FindObjectsOfType<MonoBehaviour>().Where(b => Reachable(b.gameObject)).OfType<T>())
             {
                 try
                 {
@@ -171,6 +196,21 @@ namespace LastHero.Start
                     Debug.LogException(e);
                 }
             }
+        }
+
+        // What the engine's raycast reaches: while the tutorial's blocker panel is up, only what is drawn over it (the tutorial's
+        // own hint copy and the dialog window); never an object whose 2D colliders are all switched off.
+        static bool Reachable(GameObject go)
+        {
+            var colliders = go.GetComponentsInChildren<Collider2D>(false);
+            return (!Blocked() || go.transform.GetComponentInParent<Tutorial.Tutorial>() != null || go.transform.GetComponentInParent<UI.Windows.Dialog.DialogWindow>() != null)
+                   && (colliders.Length == 0 || colliders.Any(c => c.enabled));
+        }
+
+        static bool Blocked()
+        {
+            var tutorial = Object.FindObjectOfType<Tutorial.Tutorial>();
+            return tutorial != null && ((GameObject)tutorial.Get("_interactionsBlockerPanel")).activeInHierarchy;
         }
 
         static Vector3 ScreenPoint(Vector3 world)

@@ -8,7 +8,7 @@ namespace LastHero.Start
     // and reads the player's commands from standard input.
     public static class Program
     {
-        const string Help = "commands: tap NAME | press X Y | move X Y | release X Y | wait SECONDS | show | quit";
+        const string Help = "commands: tap NAME [N] | press X Y | move X Y | release X Y | scroll DELTA | wait SECONDS | show | quit";
 
         public static int Main(string[] args)
         {
@@ -24,10 +24,11 @@ namespace LastHero.Start
                 {
                     switch (words[0])
                     {
-                        case "tap": game.Tap(words[1]); break;
+                        case "tap": Tap(game, words[1]); break;
                         case "press": game.Press(X(words), Y(words)); break;
                         case "move": game.Move(X(words), Y(words)); break;
                         case "release": game.Release(X(words), Y(words)); break;
+                        case "scroll": game.Scroll(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                         case "wait": game.Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                         case "show": Console.Write(game.Screen()); break;
                         case "quit": return 0;
@@ -42,6 +43,20 @@ namespace LastHero.Start
                 game.Frames(1);
             }
             return 0;
+        }
+
+        // "NAME N" taps the Nth of that name; a name may hold spaces.
+        static void Tap(Game game, string what)
+        {
+            var last = what.LastIndexOf(' ');
+            if (last > 0 && int.TryParse(what.Substring(last + 1), out var n))
+            {
+                game.Tap(what.Substring(0, last), n);
+            }
+            else
+            {
+                game.Tap(what);
+            }
         }
 
         static float X(string[] words)

@@ -18,15 +18,15 @@ public class EconomyMarketTests
         using (var session = new Session())
         {
             OpenMarket(session);
-            Assert.Contains("BuyChest2Text: 20 <sprite name=\"CRYSTAL\">", session.ScreenLines());
+            Assert.Contains("BuyChest1Text: 20 <sprite name=\"CRYSTAL\">", session.ScreenLines());
 
-            session.Game.Tap("ChestInfo2");
+            session.Game.Tap("ChestInfo1");
             Assert.True(session.WaitUntil(() => Economy.Opened<ChestInfoWindow>()));
             Assert.Contains("ChestInfoName: Silver chest", session.ScreenLines());
             Assert.Contains("GoldRange: 100 - 200", session.ScreenLines());
             session.Game.Tap("ChestInfoCloseButton");
 
-            session.Game.Tap("BuyChest2");
+            session.Game.Tap("BuyChest1");
             Assert.True(session.WaitUntil(() => Economy.Opened<ChestOpenWindow>()));
             var shown = new List<string>();
             for (var taps = 0; ChestOpenWindow.Instance.Stage == BaseWindow.ShowStage.Opened && taps < 20; taps++)
@@ -44,6 +44,26 @@ public class EconomyMarketTests
             Assert.InRange(Economy.Amount(account, Currency.GOLD), 600, 700);
             Assert.InRange(Economy.Amount(account, Currency.CRYSTAL), 30, 35);
             Assert.True(session.WaitUntil(() => Economy.HudShowsWallet(session)));
+        }
+    }
+
+    // From level 1 every slot of the market holds a chest for sale, with its price and its content.
+    [Fact]
+    public void EverySlotOffersAChestFromLevelOne()
+    {
+        using (var session = new Session())
+        {
+            OpenMarket(session);
+            foreach (var (slot, chest, price) in new[] { (1, "Silver chest", 20), (2, "Golden chest", 60) })
+            {
+                Assert.Contains("BuyChest" + slot + "Text: " + price + " <sprite name=\"CRYSTAL\">", session.ScreenLines());
+                session.Game.Tap("ChestInfo" + slot);
+                Assert.True(session.WaitUntil(() => Economy.Opened<ChestInfoWindow>()));
+                Assert.Contains("ChestInfoName: " + chest, session.ScreenLines());
+                session.Game.Tap("ChestInfoCloseButton");
+                Assert.True(session.WaitUntil(() => Game.Find("ChestInfoWindow") == null));
+            }
+            Assert.DoesNotContain(session.Game.Log, line => line.Contains("NullReferenceException"));
         }
     }
 

@@ -242,6 +242,32 @@ public class MapTests
         }
     }
 
+    // A disposable mission won in this visit stays on the map with its colliders off: a tap doesn't reach it.
+    [Fact]
+    public void ADisposableMissionWonNowCannotBeTapped()
+    {
+        using (var session = OnMap(account =>
+        {
+            account.heroes.Add(new HeroData { heroId = "hero1", resourceId = Fistman, missionId = Mission3 });
+            account.missions.Single(m => m.groupId == Mission3).timeComplete = DateTime.UtcNow.AddSeconds(-1);
+        }))
+        {
+            Assert.True(session.WaitUntil(() => Game.Find("Chest.Silver(Clone)") != null));
+            session.Game.Tap("Mission3");
+            Assert.True(session.WaitUntil(() => Game.Find("ChestOpenWindow") != null));
+            for (var taps = 0; taps < 10 && Game.Find("ChestOpenWindow") != null; taps++)
+            {
+                session.Game.Tap("ChestTapButton");
+                session.Game.Wait(3f);
+            }
+            Assert.True(Missions.GetByResourceId(Mission3).isDisposableAndPassed);
+
+            Assert.NotNull(Game.Find("Mission3"));
+            Assert.Throws<ArgumentException>(() => session.Game.Tap("Mission3"));
+            Assert.Null(Game.Find("MissionWindow"));
+        }
+    }
+
     static Session OnMap(Action<Account> seed = null) => Session.Goto("MapButton", "MapScene", seed);
 
     static readonly Color Green = new Color(0.39f, 0.63f, 0.09f, 1);

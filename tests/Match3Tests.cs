@@ -50,8 +50,7 @@ public class Match3Tests
         using (var session = new Session())
         {
             var board = Match3.Enter(session);
-            long score = 0;
-            board.OnScoreChanged += s => score = s;
+            Match3.Load(session, board, Match3.Level(5, new GoalInfo { Type = GoalType.Score, Count = 100000 }, Match3.RandomRows));
 
             Match3.FindSwap(session, board, true); // a board the player can play
             var (a, b) = Match3.FindSwap(session, board, false);
@@ -60,14 +59,14 @@ public class Match3Tests
             Match3.Settle(session, board);
             Assert.Same(a, board.GetGem(ax, ay));
             Assert.Same(b, board.GetGem(bx, by));
-            Assert.Equal(board.Level.Moves, board.MovesLeft);
-            Assert.Equal(0, score);
+            Assert.Equal(new[] { "Moves: 5", "Score: 0", "GoalCounter: 0/100000" }, Match3.Hud(session));
 
             (a, b) = Match3.FindSwap(session, board, true);
             Match3.Drag(session, a, b);
             Match3.Settle(session, board);
-            Assert.Equal(board.Level.Moves - 1, board.MovesLeft);
+            var score = long.Parse(Match3.Hud(session)[1].Substring("Score: ".Length));
             Assert.True(score >= 3 * IBoard.GEM_COST);
+            Assert.Equal(new[] { "Moves: 4", "Score: " + score, "GoalCounter: " + score + "/100000" }, Match3.Hud(session));
             Assert.False(Match3.HasLine(board));
         }
     }
@@ -90,14 +89,14 @@ public class Match3Tests
             Match3.Settle(session, board);
             Assert.Null(Game.Find("Match3GameEndWindow"));
             Assert.Same(lose, board.Level);
-            Assert.Equal(1, board.MovesLeft);
+            Assert.Equal(new[] { "Moves: 1", "Score: 0", "GoalCounter: 0/100000" }, Match3.Hud(session));
 
             Match3.Load(session, board, Match3.Level(3, new GoalInfo { Type = GoalType.Score, Count = 3 * IBoard.GEM_COST }, Match3.RandomRows));
             (a, b) = Match3.FindSwap(session, board, true);
             Match3.Drag(session, a, b);
             Match3.EndWindowShown(session);
             Assert.Contains("WinText: Victory!", session.ScreenLines());
-            Assert.Equal(0, board.MovesLeft);
+            Assert.Equal(new[] { "Moves: 0", "GoalDone: \u2713" }, Match3.Hud(session).Where(line => !line.StartsWith("Score")));
 
             session.Game.Tap("CloseButton");
             session.WaitFor("PalaceScene");
@@ -134,6 +133,12 @@ static class Match3
             level.CellInfos[i] = new CellInfo { Raw = new[] { 1, cell.Contains('b') ? 1 : 0, negative, char.IsDigit(cell[0]) ? cell[0] - '0' : 0, i % h == h - 1 ? 1 : 0 } };
         }
         return level;
+    }
+
+    // What the player sees of the level: moves left, score and each goal's counter or done mark.
+    public static List<string> Hud(Session session)
+    {
+        return session.ScreenLines().Where(line => line.StartsWith("Moves: ") || line.StartsWith("Score: ") || line.StartsWith("Goal")).ToList();
     }
 
     public static void Load(Session session, GameBoard board, LevelInfo level)

@@ -19,7 +19,7 @@ public class PalaceRoomEditorTests
 
     static RoomBehaviour SimpleRoom => PalaceBehaviour.Instance.GetRoomBehaviour(-1, 0);
 
-    static void OpenShop(Session session, string button)
+    internal static void OpenShop(Session session, string button)
     {
         session.Game.Tap(button);
         PalacePlay.Expect(session, () => session.ScreenLines().Contains("[ShopWindow]"));
@@ -41,7 +41,7 @@ public class PalaceRoomEditorTests
     }
 
     // The shop's item goes to the simple room, chosen among the rooms it fits in; the room editor opens with it.
-    static RoomDecoration ChooseForTheSimpleRoom(Session session, GameObject shopItem)
+    internal static RoomDecoration ChooseForTheSimpleRoom(Session session, GameObject shopItem)
     {
         session.Game.Tap(shopItem);
         PalacePlay.Expect(session, () => PalacePlay.RoomButtonAt(-1, 0) != null);
@@ -65,7 +65,7 @@ public class PalaceRoomEditorTests
         account.palace.expToTheNextLevel = 1000;
     }
 
-    static bool Shows(string name)
+    internal static bool Shows(string name)
     {
         var go = Game.Find(name);
         return go != null && go.GetComponent<UnityEngine.UI.Button>().interactable;
@@ -104,6 +104,7 @@ public class PalaceRoomEditorTests
         {
             AtLevel2(account);
             table = PalacePlay.AddDecoration(account, Ids.SimpleRoom, Table, 0, 0);
+            Workshop.OnlyVisitors(account); // no visitor's gold bag in the room its taps would collect
         }))
         {
             EditTheItemAt00(session);
@@ -193,7 +194,7 @@ public class PalaceRoomEditorTests
             OpenShop(session, "RoomEditorShopButton");
             session.Game.Tap(PalacePlay.ShopItem("Bench"));
             PalacePlay.Expect(session, () => Shows("RoomEditorAcceptItemButton"));
-            Assert.IsNotType<WorkbenchBehaviour>(SimpleRoom.GetComponentsInChildren<RoomDecoration>().Single());
+            Assert.IsNotType<WorkbenchBehaviour>(SimpleRoom.GetComponentsInChildren<RoomDecoration>().Single(d => !d.IsBought));
             session.Game.Tap("RoomEditorAcceptItemButton");
             PalacePlay.Expect(session, () => session.Requests.Contains("POST /lasthero/user/1.0/palace/decoration/buy 200"));
             Assert.Empty(session.Server.Account.workbenches);

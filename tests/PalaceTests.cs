@@ -22,7 +22,6 @@ public class PalaceTests
     {
         using (var session = PalacePlay.Open(account =>
         {
-            PalacePlay.AddDecoration(account, SimpleRoom, Door, 0, 0);
             PalacePlay.AddWorkbench(account, SimpleRoom, Mill, 3, 0);
         }))
         {

@@ -29,7 +29,8 @@ public class TutorialTests
         using (var session = Open())
         {
             session.WaitFor("PalaceScene");
-            var seen = Play(session, () => PalacePlay.RoomButtonAt(-2, 0) != null);
+            // The room buttons take taps once the editor is open and the tutorial lets go of the screen.
+            var seen = Play(session, () => PalacePlay.RoomButtonAt(-2, 0) != null && Economy.Opened<PalaceEditorWindow>());
             Assert.Equal("Welcome, Your Majesty! I am Ilya, your adviser.", seen[0]);
             session.Game.Tap(PalacePlay.RoomButtonAt(-2, 0).gameObject);
             seen.AddRange(Play(session, () => session.Scene == "MapScene"));
@@ -92,7 +93,7 @@ public class TutorialTests
         }
     }
 
-    // The battle's 30 s are sped up with crystals; the tutorial waits for the battle's end whatever ends it.
+    // The battle's 30 s pass under the tutorial's blocker (its speedup can't be tapped) until the tutorial shows its chest.
     [Fact]
     public void FirstMissionFinishAndTheWorkbenchsGoldEndTheTutorial()
     {
@@ -105,8 +106,9 @@ public class TutorialTests
         }))
         {
             session.WaitFor("MapScene");
-            var seen = Play(session, () => Game.Find("SpeedupButton") != null);
-            session.Game.Tap("SpeedupButton");
+            var seen = Play(session, () => Missions.GetByResourceId(Mission1).IsInProgress);
+            // Its 30 s pass, for the game and the server alike.
+            Missions.GetByResourceId(Mission1).timeComplete = session.Server.Account.missions.Single(m => m.groupId == Mission1).timeComplete = DateTime.UtcNow;
             seen.AddRange(Play(session, () => Game.Find("ChestOpenWindow") != null));
             for (var taps = 0; taps < 10 && Game.Find("ChestOpenWindow") != null; taps++)
             {
@@ -122,6 +124,24 @@ public class TutorialTests
             Assert.Equal(new[] { "tutComplete" }, session.Server.Account.parameters.Keys);
             Assert.Contains(session.Requests, r => r.EndsWith("/collect 200") && r.Contains("workbench/"));
             PalacePlay.Expect(session, () => Game.Find("Tutorial") == null && !DialogOpen);
+        }
+    }
+
+    // The blocker keeps taps from the buttons it covers: only the dialog and the hinted button's copy take them.
+    [Fact]
+    public void TheTutorialsBlockerLetsOnlyTheDialogAndTheHintBeTapped()
+    {
+        using (var session = Open())
+        {
+            session.WaitFor("PalaceScene");
+            PalacePlay.Expect(session, () => DialogOpen);
+            Assert.Throws<ArgumentException>(() => session.Game.Tap("DecorationShopButton"));
+            Play(session, () => Hint() == "Open the decoration shop");
+
+            Assert.Throws<ArgumentException>(() => session.Game.Tap("WorkbenchShopButton"));
+            session.Game.Tap("buttonCopy");
+            PalacePlay.Expect(session, () => session.ScreenLines().Contains("[ShopWindow]"));
+            Assert.DoesNotContain("[WorkbenchShopWindow]", session.ScreenLines());
         }
     }
 

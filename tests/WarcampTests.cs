@@ -51,6 +51,22 @@ public class WarcampTests
         }
     }
 
+    // One of the shop's alike buy buttons is chosen by its place in the list.
+    [Fact]
+    public void TheSecondBuildingIsBoughtByItsPlaceInTheList()
+    {
+        using (var session = InWarcamp(account => account.walletItems.Add(new ItemData
+               {
+                   resourceId = Content.Get<ResourceItem>("Plank").ResourceId, amount = 2, parameters = ItemData.ItemMap
+               })))
+        {
+            Open(session, "WarcampShopButton", WarcampShopWindow.Instance, "Shooting range");
+            session.Game.Tap("BuyButton", 2);
+            Assert.True(session.WaitUntil(() => session.Server.Account.warcamp.Any()));
+            Assert.Equal(ShootingRange, session.Server.Account.warcamp.Single().partId);
+        }
+    }
+
     [Fact]
     public void TrainingAHeroRaisesItsCountAndTheHeroShowsItsCard()
     {

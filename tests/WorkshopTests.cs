@@ -34,7 +34,7 @@ public class WorkshopTests
             Assert.Contains("SpeedupButton1Text: 1 <sprite name=\"CRYSTAL\">", session.ScreenLines());
             session.Game.Tap("SpeedupButton1");
             PalacePlay.Expect(session, () => Workshop.Bench.ResBox != null && session.ScreenLines().Contains("Crystals: 49"));
-            session.Game.Tap(Workshop.Bench.ResBox.gameObject);
+            Workshop.TapBag(session, Workshop.Bench.ResBox);
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("StorageBarCount: 4 / 50") && Workshop.Bench.WbData.queue.Count == 0);
             Assert.Equal(1, session.Server.Account.walletItems.Single(i => i.resourceId == Flour).amount);
             Assert.Equal(49, session.Server.Account.wallet.Single(c => c.name == Currency.CRYSTAL).amount);
@@ -44,7 +44,11 @@ public class WorkshopTests
     [Fact]
     public void WithoutAFreeWorkerARecipeHiresOneWhoWalksToTheWorkbenchAndBackToHisRoom()
     {
-        using (var session = Workshop.Open(account => account.palace.workers = 0))
+        using (var session = Workshop.Open(account =>
+        {
+            account.palace.workers = 0;
+            Workshop.OnlyVisitors(account);
+        }))
         {
             Workshop.EnterSimpleRoom(session);
             session.Game.Tap("Recipe1");
@@ -80,7 +84,7 @@ public class WorkshopTests
             Assert.Same(Workshop.Bench.GetComponentInParent<RoomBehaviour>(), Workshop.RoomOf(visitor));
             PalacePlay.Expect(session, () => visitor.AnimationState == CharacterAnimationState.AnimationEmotion);
 
-            session.Game.Tap(Workshop.Bench.GoldBag.gameObject);
+            Workshop.TapBag(session, Workshop.Bench.GoldBag);
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("Gold: 600"));
             Assert.Equal(0, Workshop.Mill(session).visualizedReward.amount);
         }
@@ -116,7 +120,7 @@ public class WorkshopTests
         using (var session = Workshop.Open(account => Workshop.OnlyVisitors(account, Workshop.Visitor(0, gold: 25))))
         {
             PalacePlay.Expect(session, () => Object.FindObjectOfType<CurrencyResourceBag>() != null);
-            session.Game.Tap(Object.FindObjectOfType<CurrencyResourceBag>().gameObject);
+            Workshop.TapBag(session, Object.FindObjectOfType<CurrencyResourceBag>());
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("Gold: 525"));
             Assert.Empty(session.Server.Account.visitors.Single(v => v.index == 0).wallet);
         }
@@ -130,6 +134,7 @@ public class WorkshopTests
             account.workbenches.Last().lastCollectTime = DateTime.UtcNow.AddMinutes(-10);
             account.workbenches.Last().visualizedReward = new CurrencyAmount(Currency.GOLD, 100);
             Workshop.Produced(account);
+            Workshop.OnlyVisitors(account);
         }))
         {
             PalacePlay.Expect(session, () => Workshop.Bench.GoldBag != null && Workshop.Bench.ResBox != null);
@@ -213,7 +218,7 @@ public class WorkshopTests
         }))
         {
             PalacePlay.Expect(session, () => Workshop.Bench.ResBox != null);
-            session.Game.Tap(Workshop.Bench.ResBox.gameObject);
+            Workshop.TapBag(session, Workshop.Bench.ResBox);
             Assert.Equal("The storage is full.", Workshop.Message);
             session.Game.Wait(1f);
             Assert.DoesNotContain(session.Requests, r => r.Contains("collectresources"));
@@ -222,7 +227,7 @@ public class WorkshopTests
     }
 }
 
-// The workshop tests' common steps: a mill in the seed's simple room (which gets a door), the visitors, the room entered.
+// The workshop tests' common steps: a mill in the seed's simple room (beside its door), the visitors, the room entered.
 static class Workshop
 {
 
@@ -230,11 +235,17 @@ static class Workshop
     {
         return PalacePlay.Open(account =>
         {
-            PalacePlay.AddDecoration(account, SimpleRoom, Door, 0, 0);
             PalacePlay.AddWorkbench(account, SimpleRoom, Ids.Mill, 3, 0);
             account.workbenches.Last().lastCollectTime = DateTime.UtcNow;
             prepare?.Invoke(account);
         });
+    }
+
+    // A bag is taken once it has landed (its collider comes on).
+    public static void TapBag(Session session, CurrencyResourceBag bag)
+    {
+        PalacePlay.Expect(session, () => bag.GetComponent<Collider2D>().enabled);
+        session.Game.Tap(bag.gameObject);
     }
 
     // A flour made a minute ago, waiting in the mill's queue.

@@ -52,9 +52,11 @@ namespace ExEvent
 
         public sealed class MovesCountChanged : BaseEvent
         {
+            public int MovesCount { get; private set; }
+
             public static void Call(int movesCount)
             {
-                InternalCall(new MovesCountChanged());
+                InternalCall(new MovesCountChanged { MovesCount = movesCount });
             }
         }
 
@@ -70,17 +72,23 @@ namespace ExEvent
 
         public sealed class ScoreChanged : BaseEvent
         {
+            public long Score { get; private set; }
+
             public static void Call(long score)
             {
-                InternalCall(new ScoreChanged());
+                InternalCall(new ScoreChanged { Score = score });
             }
         }
 
         public sealed class GoalUpdated : BaseEvent
         {
+            public GoalType Type { get; private set; }
+            public int SerializedId { get; private set; }
+            public int Count { get; private set; }
+
             public static void Call(GoalType type, int serializedId, int count)
             {
-                InternalCall(new GoalUpdated());
+                InternalCall(new GoalUpdated { Type = type, SerializedId = serializedId, Count = count });
             }
         }
     }

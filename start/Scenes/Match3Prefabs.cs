@@ -1,5 +1,7 @@
 using MiriZa.Match3;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace LastHero.Start
 {
@@ -19,8 +21,24 @@ namespace LastHero.Start
             Prefabs.Register("Match3.IceBreak", () => Kit.Prefab("Match3.IceBreak", typeof(IceEffect), typeof(EffectTimer))
                 .GetComponent<IceEffect>().Fill().Set("ParticlesToPlay", new ParticleSystem[0]).gameObject);
             // Returns itself to the pool when its animation ends.
+            Prefabs.Register("Match3.Goal", Goal);
             Prefabs.Register("Match3.ChainsBreak", () => Kit.Prefab("Match3.ChainsBreak", typeof(ChainsEffect))
                 .GetComponent<ChainsEffect>().Fill().Set("ParticlesToPlay", new ParticleSystem[0]).gameObject);
+        }
+
+        // A level goal's counter (GoalCounter "n/m"), and its done mark once reached.
+        static GameObject Goal()
+        {
+            var go = Kit.Prefab("Match3.Goal", typeof(RectTransform), typeof(Match3Goal));
+            var done = Kit.Add<TextMeshProUGUI>(go.transform, "GoalDone");
+            done.text = "\u2713";
+            var counter = Kit.Add<TextMeshProUGUI>(go.transform, "GoalCounter");
+            go.GetComponent<Match3Goal>()
+                .Set("_icon", Kit.Add<Image>(go.transform, "GoalIcon"))
+                .Set("_counterText", counter)
+                .Set("_CounterObject", counter.gameObject)
+                .Set("_DoneObject", done.gameObject);
+            return go;
         }
 
         static GameObject GemEffect(string name)

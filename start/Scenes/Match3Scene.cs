@@ -6,7 +6,7 @@ using UnityEngine;
 namespace LastHero.Start
 {
     // Scene "Match3Scene" as the host builds it: its manager (which starts a level on the board), the board with its
-    // solver, input and event proxy, the effects pooler, the board camera and the end-of-game window.
+    // solver, input and event proxy, the effects pooler, the board camera, the moves, score and goals, and the end-of-game window.
     public static class Match3Scene
     {
         public static void Build()
@@ -26,8 +26,19 @@ namespace LastHero.Start
             manager.Set("_board", board);
             manager.Set("_boardSprite", Kit.Add<SpriteRenderer>(board.transform, "BoardSprite"));
 
+            Hud();
             EndWindow(Kit.Canvas("UI"), manager);
             CommonWindows.Build();
+        }
+
+        // Moves left, score and a counter for each of the level's goals, on their own canvas under the windows.
+        static void Hud()
+        {
+            var hud = Kit.Obj("Match3Hud", Kit.Canvas("HudCanvas"), typeof(Match3Hud)).GetComponent<Match3Hud>();
+            hud.Set("_movesText", Kit.Add<TextMeshProUGUI>(hud.transform, "Moves"))
+                .Set("_scoreText", Kit.Add<TextMeshProUGUI>(hud.transform, "Score"))
+                .Set("_goalPrefab", Prefabs.Get<Match3Goal>("Match3.Goal"))
+                .Set("_goalsRoot", Kit.Obj("Goals", hud.transform).transform);
         }
 
         // Victory or defeat, a new try of the same level, and the way back to the palace.

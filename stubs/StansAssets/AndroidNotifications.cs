@@ -1,5 +1,7 @@
-// Stand-in for Stan's Assets Android local notifications: scheduled notifications are recorded in AndroidNotificationManager.Instance.Scheduled.
+// Stand-in for Stan's Assets Android local notifications: scheduled notifications are recorded in AndroidNotificationManager.Instance.Scheduled
+// and written with Debug.Log, as the device would show them.
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace SA.Android.Notifications
 {
@@ -26,17 +28,20 @@ namespace SA.Android.Notifications
         public int ScheduleLocalNotification(AndroidNotificationBuilder builder)
         {
             Scheduled.Add(builder);
+            Debug.Log("AndroidNotificationManager: scheduled #" + builder.Id + " \"" + builder.Title + "\": \"" + builder.Message + "\" in " + builder.Time + " s");
             return builder.Id;
         }
 
         public void CancelLocalNotification(int id, bool clearFromPrefs)
         {
             Scheduled.RemoveAll(n => n.Id == id);
+            Debug.Log("AndroidNotificationManager: cancelled #" + id);
         }
 
         public void CancelAllLocalNotifications()
         {
             Scheduled.Clear();
+            Debug.Log("AndroidNotificationManager: cancelled all");
         }
     }
 

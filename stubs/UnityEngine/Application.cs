@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine (engine core): Application, SystemInfo and Screen of an English Android phone; the data path is the host's setting.
+// Stand-in for UnityEngine (engine core): Application, SystemInfo and Screen of an Android phone in the machine's language; the data path is the host's setting.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -46,9 +47,19 @@ namespace UnityEngine
             get { return RuntimePlatform.Android; }
         }
 
+        // The machine's own UI language (LANG), English for any the game has no texts for.
         public static SystemLanguage systemLanguage
         {
-            get { return SystemLanguage.English; }
+            get
+            {
+                switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+                {
+                    case "be": return SystemLanguage.Belarusian;
+                    case "ru": return SystemLanguage.Russian;
+                    case "uk": return SystemLanguage.Ukrainian;
+                    default: return SystemLanguage.English;
+                }
+            }
         }
 
         public static string persistentDataPath
