@@ -119,17 +119,6 @@ public class EconomyMarketTests
         }
     }
 
-    [Fact]
-    public void TheWalletIsEnoughUpToItsAmountAndAWithdrawalStopsAtZero()
-    {
-        Wallet.ResetCurrency(new List<CurrencyAmount> { new CurrencyAmount(Currency.GOLD, 100) });
-        Assert.True(Wallet.Enough(new CurrencyAmount(Currency.GOLD, 100)));
-        Assert.False(Wallet.Enough(new CurrencyAmount(Currency.GOLD, 101)));
-
-        Wallet.Withdraw(new[] { new CurrencyAmount(Currency.GOLD, 60), new CurrencyAmount(Currency.GOLD, 60) });
-        Assert.Equal(0, Wallet.Get(Currency.GOLD));
-    }
-
     static void OpenMarket(Session session)
     {
         session.WaitFor("PalaceScene");

@@ -1,5 +1,4 @@
 using System.Linq;
-using LastHero.Network;
 using LastHero.Network.Data;
 using LastHero.Start;
 using Network.Data;
@@ -14,9 +13,10 @@ public class EconomyQuestTests
         using (var session = new Session())
         {
             WaitForQuest(session, 1);
-            var bench = Content.Get<DecorItem>("Bench");
-            // What the decoration shop's buy does.
-            NetworkManager.Api.BuyDecoration(bench.ResourceId, bench.Price, null);
+            PalaceRoomEditorTests.OpenShop(session, "DecorationShopButton");
+            PalaceRoomEditorTests.ChooseForTheSimpleRoom(session, PalacePlay.ShopItem("Bench"));
+            PalacePlay.Expect(session, () => PalaceRoomEditorTests.Shows("RoomEditorAcceptItemButton"));
+            session.Game.Tap("RoomEditorAcceptItemButton");
             Assert.True(session.WaitUntil(() => session.Server.Account.quest.progress == 1 && QuestsManager.CurrentQuest.Value.progress == 1));
             var gold = Economy.Amount(session.Server.Account, Currency.GOLD);
 

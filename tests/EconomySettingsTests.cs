@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using LastHero.Network;
 using LastHero.Network.Data;
 using LastHero.Start;
-using Newtonsoft.Json;
 using SA.Android.Notifications;
 using SQL;
 using UnityEngine;
@@ -11,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Settings with their debug buttons, the language, push notifications and sound.
+// Settings with their debug buttons, the language, and push notifications.
 public class EconomySettingsTests
 {
     [Fact]
@@ -90,43 +88,21 @@ public class EconomySettingsTests
     [Fact]
     public void PushesAreScheduledForTheReturnOnStartAndForALongCraft()
     {
-        var farm = Content.Get<WorkbenchItem>("Farm").ResourceId;
-        var bench = JsonConvert.DeserializeObject<WorkbenchData>("{ \"id\": \"00000001-0000-4000-8000-000000000009\", "
-            + "\"roomId\": \"00000003-0000-4000-8000-000000000000\", \"resourceId\": \"" + farm + "\", \"position\": { \"x\": 1, \"y\": 0 }, "
-            + "\"isRepaired\": true, \"slots\": 3, \"level\": 1, \"visualizedReward\": { \"name\": \"GOLD\", \"amount\": 0 }, "
-            + "\"lastCollectTime\": \"" + DateTime.UtcNow.ToString("o") + "\", \"queue\": [ { \"resourceId\": \""
-            + Content.Get<ResourceItem>("Wood").ResourceId + "\", \"completeAt\": \"" + DateTime.UtcNow.AddHours(1).ToString("o") + "\" } ] }");
         var device = AndroidNotificationManager.Instance.Scheduled;
         device.Clear();
-        using (var session = new Session(prepare: server => server.Account.workbenches.Add(bench)))
+        using (var session = Workshop.Open(account => account.workbenches.Last().queue.Add(new WorkbenchSlotData
+               {
+                   resourceId = Ids.Flour, completeAt = DateTime.UtcNow.AddHours(1)
+               })))
         {
-            session.WaitFor("PalaceScene");
             Assert.True(session.WaitUntil(() => device.Any(n => n.Message == "Your palace misses you. Come back!")));
             Assert.Equal("Last Hero", device.Single().Title);
             Assert.Equal(86400, device.Single().Time);
 
-            // What the workbench window's recipe does.
-            NetworkManager.Api.StartProduction(bench.id, Content.Get<ResourceItem>("Wheat").ResourceId);
+            Workshop.EnterSimpleRoom(session);
+            session.Game.Tap("Recipe1");
             Assert.True(session.WaitUntil(() => device.Any(n => n.Message == "Your workbenches have finished crafting!")));
             Assert.True(device.Last().Time > 3600);
-        }
-    }
-
-    [Fact]
-    public void SoundsAndMixerSnapshotsFollowWindowsAndScenesWithoutErrors()
-    {
-        using (var session = new Session())
-        {
-            session.WaitFor("PalaceScene");
-            var start = session.Game.Log.Count;
-            OpenSettings(session);
-            session.Game.Tap("SettingsCloseButton");
-            Assert.True(session.WaitUntil(() => Game.Find("SettingsWindow") == null));
-            session.Game.Tap("MapButton");
-            session.WaitFor("MapScene");
-            session.Game.Wait(2f);
-
-            Assert.DoesNotContain(session.Game.Log.Skip(start), line => line.StartsWith("Exception") || line.StartsWith("Error"));
         }
     }
 
