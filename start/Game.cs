@@ -185,7 +185,7 @@ namespace LastHero.Start
         static void Pointer<T>(float x, float y, Action<T, PointerEventData> send)
         {
             var data = new PointerEventData(EventSystem.current) { position = new Vector2(x, y) };
-            foreach (var handler in Object.FindObjectsOfType<MonoBehaviour>().Where(b => Reachable(b.gameObject)).OfType<T>())
+            foreach (var handler in Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is T && Reachable(b.gameObject)).Cast<T>())
             {
                 try
                 {

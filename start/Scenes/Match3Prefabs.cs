@@ -20,8 +20,8 @@ namespace LastHero.Start
             Prefabs.Register("Match3.BusyCellFall", () => Kit.Prefab("Match3.BusyCellFall", typeof(SpriteRenderer), typeof(BusyCellFall), typeof(EffectTimer)));
             Prefabs.Register("Match3.IceBreak", () => Kit.Prefab("Match3.IceBreak", typeof(IceEffect), typeof(EffectTimer))
                 .GetComponent<IceEffect>().Fill().Set("ParticlesToPlay", new ParticleSystem[0]).gameObject);
-            // Returns itself to the pool when its animation ends.
             Prefabs.Register("Match3.Goal", Goal);
+            // Returns itself to the pool when its animation ends.
             Prefabs.Register("Match3.ChainsBreak", () => Kit.Prefab("Match3.ChainsBreak", typeof(ChainsEffect))
                 .GetComponent<ChainsEffect>().Fill().Set("ParticlesToPlay", new ParticleSystem[0]).gameObject);
         }
