@@ -96,17 +96,21 @@ namespace LastHero.Start
 
         public static GameObject Find(string name)
         {
-            return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+            return Named(name).FirstOrDefault();
         }
 
-        // Taps the nth active object of that name (1 the first), in the order they stand in the hierarchy, as a list shows
-        // them: its click handlers, else a press and release at its place on screen.
+        // The active objects of that name, in the order they stand in the hierarchy, as a list shows them.
+        static List<GameObject> Named(string name)
+        {
+            return Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+                .SelectMany(root => root.GetComponentsInChildren<Transform>()).Where(t => t.name == name).Select(t => t.gameObject).ToList();
+        }
+
+        // Taps the nth active object of that name (1 the first): its click handlers, else a press and release at its place on screen.
         public void Tap(string name, int n = 1)
         {
-            var named = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
-                .SelectMany(root => root.GetComponentsInChildren<Transform>()).Where(t => t.name == name).ToList();
-            Tap(n >= 1 && n <= named.Count ? named[n - 1].gameObject : throw new ArgumentException("Nothing named " + name + (n > 1 ? " " + n : "") + " is on screen"));
+            var named = Named(name);
+            Tap(n >= 1 && n <= named.Count ? named[n - 1] : throw new ArgumentException("Nothing named " + name + (n > 1 ? " " + n : "") + " is on screen"));
         }
 
         // Taps one object of several alike (an entry of a list).
