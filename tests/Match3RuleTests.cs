@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using LastHero.Start;
 using MiriZa.Match3;
 using MiriZa.Match3.LevelConfiguration;
 using MiriZa.Match3.Scriptable;
@@ -11,25 +12,33 @@ public class Match3RuleTests
 {
     static readonly GoalInfo Unreachable = new GoalInfo { Type = GoalType.Score, Count = 100000 };
 
-    // The gem 4 at (2,1) dragged up into row 2 makes a line of four, five, or (with the two above) six.
+    // The gem 4 at (2,1) dragged up into row 2 makes a line of four, five, or (with the two above) six; in the last, the gem 2
+    // there makes a line of four 2s.
     static readonly string[][] Combos =
     {
         new[] { "1 2 1 2 1 2", "3 4 3 4 3 4", "1 2 1 2 1 2", "4 4 3 4 3 4", "1 2 4 2 1 2", "3 4 3 4 3 4" },
         new[] { "1 2 1 2 1 2", "3 4 3 4 3 4", "1 2 1 2 1 2", "4 4 3 4 4 3", "1 2 4 2 1 2", "3 4 3 4 3 4" },
         new[] { "1 2 1 2 1 2", "3 1 4 3 3 4", "1 2 4 2 1 2", "4 4 3 4 3 1", "1 2 4 2 1 2", "3 4 3 4 3 4" },
+        new[] { "1 4 1 4 1 4", "3 2 3 2 3 2", "1 4 1 4 1 4", "2 2 3 2 3 2", "1 4 2 4 1 4", "3 2 3 2 3 2" },
     };
 
     [Fact]
-    public void FourFiveAndSixInALineMakeALineACrossAndACircleGemThatBlowTheirPatternsWhenTapped()
+    public void FourFiveAndSixInALineMakeALineACrossAndACircleGemOrTheGemsOwnThatBlowTheirPatternsWhenTapped()
     {
         using (var session = new Session())
         {
+            // The board's settings give the gem 2 a circle gem for four in a line.
+            Content.Get<BoardSettingsItem>("BoardSettings").GemToAccordanceMapping = new[] { new GemToAccordanceMapping
+            {
+                Gem = Content.Get<GemItem>("GreenGem"),
+                Accordance = new CombinationToGemAccordance { ComboCount = 4, GemVariations = new[] { Content.Get<GemItem>("CircleGem") } },
+            } };
             var board = Match3.Enter(session);
             var magics = new List<GemItemMagicType>();
             foreach (var rows in Combos)
             {
                 Match3.Load(session, board, Match3.Level(10, Unreachable, rows));
-                Match3.Drag(session, board.GetGem(2, 1), board.GetGem(2, 2));
+                Match3.Drag(session, board.GetGem(2, 1), board.GetGem(2, 2), 0.6f); // pressed near the gem's lower edge
                 Match3.Settle(session, board);
                 var magic = board.GetGem(2, 2);
                 magics.Add(magic.Data.MagicType);
@@ -49,7 +58,7 @@ public class Match3RuleTests
                 Match3.Settle(session, board);
             }
             Assert.Contains(magics[0], new[] { GemItemMagicType.HorizontalLine, GemItemMagicType.VerticalLine });
-            Assert.Equal(new[] { GemItemMagicType.Cross5, GemItemMagicType.Circle13 }, magics.Skip(1));
+            Assert.Equal(new[] { GemItemMagicType.Cross5, GemItemMagicType.Circle13, GemItemMagicType.Circle13 }, magics.Skip(1));
         }
     }
 

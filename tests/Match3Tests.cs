@@ -171,9 +171,10 @@ static class Match3
         Assert.True(session.WaitUntil(() => UnityEngine.Object.FindObjectOfType<Match3GameEndWindow>()?.Stage == BaseWindow.ShowStage.Opened));
     }
 
-    public static void Drag(Session session, Gem from, Gem to)
+    // From the gems' centres, or the given world units below them.
+    public static void Drag(Session session, Gem from, Gem to, float below = 0f)
     {
-        Vector3 a = OnScreen(from), b = OnScreen(to);
+        Vector3 a = OnScreen(from, below), b = OnScreen(to, below);
         session.Game.Press(a.x, a.y);
         session.Game.Move(b.x, b.y);
         session.Game.Release(b.x, b.y);
@@ -186,9 +187,9 @@ static class Match3
         session.Game.Release(a.x, a.y);
     }
 
-    static Vector3 OnScreen(Gem gem)
+    static Vector3 OnScreen(Gem gem, float below = 0f)
     {
-        return GameObject.FindGameObjectWithTag("BoardCamera").GetComponent<Camera>().WorldToScreenPoint(gem.transform.position);
+        return GameObject.FindGameObjectWithTag("BoardCamera").GetComponent<Camera>().WorldToScreenPoint(gem.transform.position - new Vector3(0f, below, 0f));
     }
 
     // Two neighbours the player can swap whose swap makes a line of three (or makes none), on a board at rest:

@@ -233,8 +233,9 @@ namespace MiriZa.Match3
 				if (_movesLeft <= 0)
 					return;
 				_lastBoardAction = Time.time;
+				MovesLeft--;
 				if (OnMovesCountChanged != null)
-					OnMovesCountChanged(--MovesLeft);
+					OnMovesCountChanged(MovesLeft);
 				AddLateBlow(gem);
 				return; // drop other
 			}
@@ -284,11 +285,13 @@ namespace MiriZa.Match3
 			if (noCombo)
 			{
 				// magic bomb stuff
-				if (g1.IsMagic || g2.IsMagic)
+				if ((g1 != null && g1.IsMagic) || (g2 != null && g2.IsMagic))
 				{
 					BlowMagicAtSwap(g1);
 					BlowMagicAtSwap(g2);
-					OnMovesCountChanged(--MovesLeft);
+					MovesLeft--;
+					if (OnMovesCountChanged != null)
+						OnMovesCountChanged(MovesLeft);
 					return;
 				}
 				if (!pair.SwapSettings(this, false)) // half end
@@ -303,8 +306,9 @@ namespace MiriZa.Match3
 			}
 			else
 			{
+				MovesLeft--;
 				if (OnMovesCountChanged != null)
-					OnMovesCountChanged(--MovesLeft);
+					OnMovesCountChanged(MovesLeft);
 				if (g1 != null)
 				{
 					g1.StopSwap();
@@ -321,7 +325,7 @@ namespace MiriZa.Match3
 				{
 					AddLateBlow(g1);
 				}
-				if (g2 != null && g2.IsMagic && g2.IsMagic)
+				if (g2 != null && g2.IsMagic && g2.IsSwappable)
 				{
 					AddLateBlow(g2);
 				}
@@ -881,7 +885,8 @@ namespace MiriZa.Match3
 					int cost = Mathf.FloorToInt(currentCost);
 					currentCost -= cost;
 					MovesLeft -= cost;
-					OnMovesCountChanged(MovesLeft);
+					if (OnMovesCountChanged != null)
+						OnMovesCountChanged(MovesLeft);
 					break;
 				}
 				yield return new WaitForSeconds(0.25f);

@@ -52,6 +52,7 @@ namespace MiriZa.Match3
 
         private void OnDisable()
         {
+            StopAllCoroutines();
             solver = null;
 
             pairs.Clear();

@@ -284,7 +284,7 @@ namespace MiriZa.Match3
 			_gemSettings.isFalling = true;
 			_gemSettings.Speed = STARTING_SPEED;
 			_gemSettings.isFallStartCallbackCalled = false;
-			_gemSettings.fallFrom = new IVector2(cell.x, cell.y);
+			_gemSettings.fallFrom = new IVector2(x, y);
 
 			SetCell(cell.x, cell.y);
 
@@ -293,12 +293,12 @@ namespace MiriZa.Match3
 
 		public float SwapTo(bool isMaster, Vector3 pos, bool secondStageOfSwap = false)
 		{
+			if (_swapSequence != null)
+				_swapSequence.Complete();
+
 			_isSecondStageOfSwap = secondStageOfSwap;
 
 			_gemSettings.isMoving = true;
-
-			if (_swapSequence != null)
-				_swapSequence.Complete();
 
 			if (isMaster)
 			{
@@ -423,7 +423,7 @@ namespace MiriZa.Match3
 				_hintSequence = DOTween.Sequence()
 					.Append(transform.DOScale(1.3f, 0.2f))
 					.Insert(0.0f, transform.DOLocalRotate(new Vector3(0f, 0f, 30f), 0.2f).SetEase(Ease.InBack))
-					.Insert(0.0f, transform.DOLocalRotate(new Vector3(0, 0, -30f), 0.4f).SetEase(Ease.InBack));
+					.Insert(0.2f, transform.DOLocalRotate(new Vector3(0, 0, -30f), 0.4f).SetEase(Ease.InBack));
 
 				float t = _hintSequence.Duration(true);
 				_hintSequence

@@ -99,8 +99,8 @@ namespace MiriZa.Match3
     {
         var localPoint = transform.InverseTransformPoint(worldPoint);
             
-        var x = Mathf.RoundToInt(localPoint.x / CELL_SIZE + (BoardSize.x - 1) / 2f);
-        var y = Mathf.RoundToInt(localPoint.y / CELL_SIZE + (BoardSize.y - 1) / 2f);
+        var x = Mathf.RoundToInt(localPoint.x / (CELL_SIZE + Settings.CellSpacing) + (BoardSize.x - 1) / 2f);
+        var y = Mathf.RoundToInt(localPoint.y / (CELL_SIZE + Settings.CellSpacing) + (BoardSize.y - 1) / 2f);
 
         return GetGem(x, y);
     }

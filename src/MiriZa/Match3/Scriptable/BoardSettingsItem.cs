@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using MiriZa.Match3.Extensions;
 using UnityEngine;
 
@@ -122,7 +123,10 @@ namespace MiriZa.Match3.Scriptable
 					continue;
 				}
 				
-				foreach (var cAccordance in DefaultCombinationAccordance)
+				// a gem's own accordance for a count takes the place of the default one
+				var accordances = DefaultCombinationAccordance.Where(a => !GemToAccordanceMapping.Any(m => m.Gem == gem && m.Accordance.ComboCount == a.ComboCount))
+					.Concat(GemToAccordanceMapping.Where(m => m.Gem == gem).Select(m => m.Accordance));
+				foreach (var cAccordance in accordances)
 				{
 					var hash = GetComboHash(gem, cAccordance.ComboCount);
 					foreach (var variant in cAccordance.GemVariations)
