@@ -166,6 +166,7 @@ public class RoomEditor : Singleton<RoomEditor>
 
         FreeCurrentItemGrid();
         currentRoom.MoveItemToCell(currentDecoration, currentItemSavedPosition);
+        WriteBusyMap(currentDecoration, true);
         currentDecoration = null;
 
         ExEvent.RoomEditorEvents.DraggableRemovedFromScene.Call();

@@ -97,7 +97,7 @@ public class Wallet
         return resourcesBehaviours.GetOrUpdate(resId, () =>
         {
             var observable = new Utility.ValueDelegate<long>(GetResourceCount(resId));
-            OnItemUpdated.Where(r => r.resourceId == resId).Subscribe(_ =>
+            OnItemUpdated.Where(r => r != null && r.resourceId == resId).Subscribe(_ =>
             {
                 observable.Value = GetResourceCount(resId);
             });
@@ -138,6 +138,7 @@ public class Wallet
     public static void ResetItems(List<ItemData> c)
     {
         Resources.Clear();
+        OnItemUpdated.OnNext(null);
         foreach (var val in resourcesBehaviours.Values)
         {
             val.Value = 0;

@@ -174,10 +174,15 @@ public class MapTests
         }
     }
 
+    // A player with the hero and no item at all.
     [Fact]
     public void MissingRequirementShowsRedAmongTheOthersAndKeepsTheStartOff()
     {
-        using (var session = OnMap(account => account.heroes.Add(new HeroData { heroId = "hero1", resourceId = Fistman })))
+        using (var session = OnMap(account =>
+        {
+            account.heroes.Add(new HeroData { heroId = "hero1", resourceId = Fistman });
+            account.walletItems.Clear();
+        }))
         {
             session.Game.Tap("Mission1");
             Assert.True(session.WaitUntil(() => Game.Find("MissionWindow") != null));

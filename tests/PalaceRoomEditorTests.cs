@@ -164,6 +164,29 @@ public class PalaceRoomEditorTests
         }
     }
 
+    // An item moved and then cancelled is back at its place, and still keeps another item off it.
+    [Fact]
+    public void ACancelledMoveKeepsTheItemsPlaceTaken()
+    {
+        using (var session = PalacePlay.Open(account => PalacePlay.AddDecoration(account, Ids.SimpleRoom, Table, 0, 0)))
+        {
+            EditTheItemAt00(session);
+            PalacePlay.Drag(session, CellCentre(0, 0), CellCentre(1, 0));
+            PalacePlay.Expect(session, () => Shows("RoomEditorCancelItemButton"));
+            session.Game.Tap("RoomEditorCancelItemButton");
+            Assert.Equal(new IVector2(0, 0), SimpleRoom.GetAllItems().Single(d => d.GetResource.name == "Table").GetPosition);
+
+            OpenShop(session, "RoomEditorShopButton");
+            session.Game.Tap(PalacePlay.ShopItem("Bench"));
+            PalacePlay.Expect(session, () => Shows("RoomEditorAcceptItemButton"));
+            var bench = SimpleRoom.GetComponentsInChildren<RoomDecoration>().Single(d => !d.IsBought);
+            PalacePlay.Drag(session, CellCentre(bench.GetPosition.x, 0), CellCentre(0, 0));
+            session.Game.Wait(0.5f);
+            Assert.Equal(new IVector2(0, 0), bench.GetPosition);
+            Assert.Null(Game.Find("RoomEditorAcceptItemButton"));
+        }
+    }
+
     [Fact]
     public void WorkbenchFromTheShopIsBoughtAndPlacedInAChosenRoom()
     {
