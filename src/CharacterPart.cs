@@ -60,7 +60,7 @@ public class CharacterPart : ScriptableObject
 
         var randomAttachment = enabled[index];
 
-        suit.Add(Slot, randomAttachment.Name);
+        suit[Slot] = randomAttachment.Name;
 
         var useNested = randomAttachment.IsDepsNecessary || Random.Range(0, 2) == 0;
         if (useNested)

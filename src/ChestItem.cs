@@ -66,7 +66,7 @@ public class ChestItem : PricableItem, DatabaseItems.IRefreshableItem<ChestResou
             if (currency.name == Currency.GOLD)
             {
                 long curMin = currency.chance < 100 ? 0 : currency.min;
-                if (minGold == 0 || minGold > curMin)
+                if (maxGold == 0 || minGold > curMin)
                 {
                     minGold = curMin;
                 }  
@@ -78,7 +78,7 @@ public class ChestItem : PricableItem, DatabaseItems.IRefreshableItem<ChestResou
             else if (currency.name == Currency.CRYSTAL)
             {
                 long curMin = currency.chance < 100 ? 0 : currency.min;
-                if (minCry == 0 || minCry > curMin)
+                if (maxCry == 0 || minCry > curMin)
                 {
                     minCry = curMin;
                 }  

@@ -18,7 +18,7 @@ public struct CurrencyAmount
     public static CurrencyAmount operator *(CurrencyAmount curr, float amount)
     {
         CurrencyAmount c = curr;
-        c.amount = Mathf.FloorToInt(c.amount * amount);
+        c.amount = (long)Math.Floor(c.amount * amount);
         return c;
     }
 

@@ -28,7 +28,7 @@ public class FrameDatabase : ScriptableObject {
 
     var list = type == RoomFrameType.Left ? left : right;
     var index = Random.Range(0, list.Count);
-    return list[index];
+    return list.Count == 0 ? null : list[index];
   }
 
   private void FillCache() {

@@ -23,7 +23,7 @@ public class PalaceEditorLocal : PalaceEditor {
                     continue;
                 }
 
-                AddRoomToCaches(GenerateRoom(y, x));
+                AddRoomToCaches(GenerateRoom(x, y));
             }
         }
     }

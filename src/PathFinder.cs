@@ -390,6 +390,10 @@ public class PathFinder : Singleton<PathFinder>
     public Vector3 FindFreeRoomPoint()
     {
         string anotherRoomId = GetRandomRoomWithDoorsExcept(string.Empty);
+        if (anotherRoomId == null)
+        {
+            return Vector3.zero;
+        }
         List<IVector2> roomCoords = roomIdMap[anotherRoomId].pos;
         RoomBehaviour room = PalaceBehaviour.Instance.GetRoomBehaviour(roomCoords[0]);
         Vector3 point = room.GetRandomPointOnFloor();

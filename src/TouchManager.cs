@@ -89,6 +89,10 @@ public class TouchManager : EventBehaviour {
         }
 
         if (!drag && IsPointerOverGraphics(touch)) {
+            if (touchPhase == TouchPhase.Ended) {
+                OnPointerUp(touch);
+                touchPhase = TouchPhase.Stationary;
+            }
             return;
         }
 
@@ -104,6 +108,11 @@ public class TouchManager : EventBehaviour {
                 MoveFirstTouch(anyTouch);
                 break;
             case TouchPhase.Ended:
+                EndFirstTouch(anyTouch);
+                touchPhase = TouchPhase.Stationary;
+                break;
+            case TouchPhase.Canceled:
+                isNotDragTouch = false;
                 EndFirstTouch(anyTouch);
                 touchPhase = TouchPhase.Stationary;
                 break;

@@ -36,7 +36,7 @@ namespace SQL {
         }
 
         public void SetOffset(Vector3 offset) {
-            Offset = JsonConvert.SerializeObject(offset);
+            Offset = JsonConvert.SerializeObject(new { offset.x, offset.y, offset.z });
         }
 
         public static int CreateId(int x, int y) {

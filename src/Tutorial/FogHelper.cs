@@ -12,6 +12,7 @@ namespace Tutorial {
         Color _originalColor;
         readonly List<TransformWithRadius> _points = new List<TransformWithRadius>();
         Camera _uiCamera;
+        Texture2D _lightsTexture;
 
         public class TransformWithRadius {
             public Transform t;
@@ -35,7 +36,8 @@ namespace Tutorial {
         void Update() {
             var count = _points.Count;
             if (count > 0) {
-                var texture = new Texture2D(1, count * 3, TextureFormat.RGBA32, false);
+                Destroy(_lightsTexture);
+                var texture = _lightsTexture = new Texture2D(1, count * 3, TextureFormat.RGBA32, false);
                 for (var i = 0; i < count; i++) {
                     texture.SetPixel(0, i * 3, EncodeToColor(_points[i].t.position.x));
                     texture.SetPixel(0, i * 3 + 1, EncodeToColor(_points[i].t.position.y));
@@ -114,6 +116,7 @@ namespace Tutorial {
 
         void OnDestroy() {
             _fogMaterial.DOKill();
+            Destroy(_lightsTexture);
         }
     }
 }

@@ -8,7 +8,8 @@ namespace UnityEngine
         Began = 0,
         Moved = 1,
         Stationary = 2,
-        Ended = 3
+        Ended = 3,
+        Canceled = 4
     }
 
     public struct Touch

@@ -53,6 +53,7 @@ namespace Characters.Actions
 
         public void Dispose()
         {
+            _character.OnAnimationFinished -= OnAnimationFinished;
             this.IsFinished = true;
         }
 

@@ -137,6 +137,7 @@ namespace Tutorial.Stages
                 else if (!_donateButtons[currentSlotInProgress].gameObject.activeSelf)
                 {
                     Singleton<Tutorial>.Instance.HideHint();
+                    _lastHintedButton = -1;
                 }
 
                 yield return new WaitForSeconds(0.2f);
