@@ -237,8 +237,8 @@ namespace LastHero.Start
                     text.AppendLine("  " + line);
                 }
             }
-            var loose = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.GetComponentInChildren<BaseWindow>() == null)
-                .SelectMany(t => Texts(t.gameObject)).ToList();
+            var loose = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+                .SelectMany(t => Texts(t.gameObject, true)).ToList();
             if (loose.Count > 0)
             {
                 text.AppendLine("[HUD]");
@@ -250,10 +250,11 @@ namespace LastHero.Start
             return text.ToString();
         }
 
-        static IEnumerable<string> Texts(GameObject root)
+        // outsideWindows: only the texts that no window holds.
+        static IEnumerable<string> Texts(GameObject root, bool outsideWindows = false)
         {
-            return root.GetComponentsInChildren<TMP_Text>(false).Select(t => t.name + ": " + t.text)
-                .Concat(root.GetComponentsInChildren<Text>(false).Select(t => t.name + ": " + t.text));
+            return root.GetComponentsInChildren<TMP_Text>(false).Where(t => !outsideWindows || t.GetComponentInParent<BaseWindow>() == null).Select(t => t.name + ": " + t.text)
+                .Concat(root.GetComponentsInChildren<Text>(false).Where(t => !outsideWindows || t.GetComponentInParent<BaseWindow>() == null).Select(t => t.name + ": " + t.text));
         }
     }
 }
