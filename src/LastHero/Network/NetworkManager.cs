@@ -42,6 +42,7 @@ namespace LastHero.Network
 
         private Coroutine timeCoroutine;
         private Coroutine loadCoroutine;
+        private Coroutine queueCoroutine;
         private bool _fireLoadedLate;
 
         private AccountManager _accountManager;
@@ -171,7 +172,8 @@ namespace LastHero.Network
 
             yield return StartCoroutine(configReq);
 
-            NodeConfig = JsonConvert.DeserializeObject<global::Network.Data.NodeConfig>(configReq.Response.DataAsText);
+            if (configReq.Response != null && configReq.Response.StatusCode == 200)
+                NodeConfig = JsonConvert.DeserializeObject<global::Network.Data.NodeConfig>(configReq.Response.DataAsText);
             GameEvents.LoadingProgress.Call(.8f);
 
             var complexReq = SendWithHeaders(new RequestData<ComplexStartData>
@@ -182,9 +184,12 @@ namespace LastHero.Network
 
             yield return StartCoroutine(complexReq);
 
+            if (complexReq.Response == null || complexReq.Response.StatusCode != 200)
+                yield break;
+
             var settings = new JsonSerializerSettings
             {
-                TypeNameHandling = TypeNameHandling.Objects
+                TypeNameHandling = TypeNameHandling.None
             };
 
             var complexData = JsonConvert.DeserializeObject<ComplexStartData>(complexReq.Response.DataAsText, settings);
@@ -231,6 +236,7 @@ namespace LastHero.Network
             StopAllCoroutines();
             timeCoroutine = null;
             loadCoroutine = null;
+            queueCoroutine = null;
 
             requestQueue.Clear();
             Token = null;
@@ -380,7 +386,8 @@ namespace LastHero.Network
                         lastTokenTime = Time.realtimeSinceStartup;
                         GameEvents.LoadingProgress.Call(.1f);
                         NetworkManagerEvents.Authorized.Call();
-                        StartCoroutine(QueuePostWorker());
+                        if (queueCoroutine == null)
+                            queueCoroutine = StartCoroutine(QueuePostWorker());
                     }
                     else
                     {
