@@ -98,6 +98,23 @@ public class PalaceTests
     }
 
     [Fact]
+    public void LevelupRefusedByTheServerClosesTheWindow()
+    {
+        using (var session = PalacePlay.Open(account => account.palace.exp = 60))
+        {
+            PalacePlay.Expect(session, () => Game.Find("LevelupButton") != null);
+            // The experience was spent elsewhere since the start.
+            session.Server.Account.palace.exp = 0;
+
+            session.Game.Tap("LevelupButton");
+            PalacePlay.Expect(session, () => session.Requests.Contains("POST /lasthero/user/1.0/palace/levelup 400"));
+            PalacePlay.Expect(session, () => Game.Find("LevelupWindow") == null);
+            Assert.Null(Game.Find("PopupWindow"));
+            Assert.Contains("Level: 1", session.ScreenLines());
+        }
+    }
+
+    [Fact]
     public void StorageBarOpensTheStorageWhichExpandsForGold()
     {
         using (var session = PalacePlay.Open())

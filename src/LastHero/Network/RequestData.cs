@@ -16,10 +16,14 @@ namespace LastHero.Network
         public override void OnSuccess(int httpCode, string response)
         {
             if (success == null)
+            {
+                OnComplete();
                 return;
+            }
             if (response == null)
             {
                 success.Invoke(httpCode, default(T));
+                OnComplete();
                 return;
             }
             T parsed;

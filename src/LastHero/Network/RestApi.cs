@@ -641,7 +641,7 @@ namespace LastHero.Network
                     Palace.Refresh(data.palace);
                     Wallet.Donate(data.currencyReward);
                     success?.Invoke(data);
-                });
+                }, fail);
         }
 
         /// <summary>
@@ -703,7 +703,7 @@ namespace LastHero.Network
         /// </summary>
         public void SetParameter(string key, string value, Action<bool> callback = null)
         {
-            string jsonDict = $"{{\"{key}\": \"{value}\"}}";
+            string jsonDict = JsonConvert.SerializeObject(new Dictionary<string, string> {{key, value}});
             Dictionary<string, string> parameters = new Dictionary<string, string>
             {
                 {"parameters", jsonDict}

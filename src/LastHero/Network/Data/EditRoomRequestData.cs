@@ -49,6 +49,7 @@ namespace LastHero.Network.Data
             if (original.decorations.Contains(item.id))
             {
                 decorationsToStorage[item.id] = item;
+                decorationsUpdated.Remove(item.id);
             }
             else
             {

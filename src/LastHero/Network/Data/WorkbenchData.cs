@@ -131,6 +131,8 @@ namespace LastHero.Network.Data
             // making -1 here to compensate round problems, because we want 
             // lazy collection.
             diff -= 1;
+            if (diff < 0)
+                diff = 0;
             int newProducedGold = Mathf.FloorToInt(diff * wbItem.GoldProduceSpeed);
             if (wbItem.GoldCapacity <= newProducedGold)
                 newProducedGold = wbItem.GoldCapacity;
