@@ -141,6 +141,7 @@ public class CurrencyResourceBag : MonoBehaviour, IPointerClickHandler
             _sequence.Kill();
             _sequence = null;
         }
+        _collider.enabled = false;
         transform.DOScale(0, 0.2f)
                                  .SetEase(Ease.InBack)
                                  .OnComplete(() => {

@@ -113,7 +113,10 @@ public class VisitorWindow : BaseWindow
         avatarCamera.enabled = false;
 
         selected = false;
-        selectedCharacter.Deselect();
+        if (selectedCharacter != null)
+        {
+            selectedCharacter.Deselect();
+        }
         selectedCharacter = null;
 
         isClosed = true;

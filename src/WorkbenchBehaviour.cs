@@ -320,7 +320,7 @@ public class WorkbenchBehaviour : RoomDecoration, IPointerClickHandler {
         CurrencyPopup.Spawn(collected, transform.position);
         ValuablesEvents.VisCurrency.Call(new CurrencyGained(bagPosition, collected, SourceCamtype.World));
 
-      });
+      }, null, () => _requestingCollectGold = false);
     }, transform);
   }
 

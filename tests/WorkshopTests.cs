@@ -34,7 +34,10 @@ public class WorkshopTests
             Assert.Contains("SpeedupButton1Text: 1 <sprite name=\"CRYSTAL\">", session.ScreenLines());
             session.Game.Tap("SpeedupButton1");
             PalacePlay.Expect(session, () => Workshop.Bench.ResBox != null && session.ScreenLines().Contains("Crystals: 49"));
-            Workshop.TapBag(session, Workshop.Bench.ResBox);
+            var box = Workshop.Bench.ResBox;
+            Workshop.TapBag(session, box);
+            // Once taken, the box shrinking away takes no second tap.
+            Assert.Throws<ArgumentException>(() => session.Game.Tap(box.gameObject));
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("StorageBarCount: 4 / 50") && Workshop.Bench.WbData.queue.Count == 0);
             Assert.Equal(1, session.Server.Account.walletItems.Single(i => i.resourceId == Flour).amount);
             Assert.Equal(49, session.Server.Account.wallet.Single(c => c.name == Currency.CRYSTAL).amount);
@@ -115,6 +118,26 @@ public class WorkshopTests
     }
 
     [Fact]
+    public void ASaleAnsweredAfterTheEditorClosedTheVisitorsWindowIsTakenQuietly()
+    {
+        using (var session = Workshop.Open(account =>
+        {
+            account.palace.level = 2;
+            account.walletItems.Add(new ItemData { resourceId = Flour, amount = 1, parameters = ItemData.ItemMap });
+            Workshop.OnlyVisitors(account, Workshop.Visitor(0, Flour));
+        }))
+        {
+            Workshop.TapVisitor(session, 0);
+            // The sale waits for a new token while the editor closes the window.
+            session.Server.ExpireToken();
+            session.Game.Tap("SellButton");
+            session.Game.Tap("PalaceEditorButton");
+            PalacePlay.Expect(session, () => session.ScreenLines().Contains("Gold: 507") && Game.Find("VisitorWindow") == null);
+            Assert.DoesNotContain(session.Game.Log, line => line.Contains("NullReferenceException"));
+        }
+    }
+
+    [Fact]
     public void AVisitorDropsTheGoldHeCarriesForTheTaking()
     {
         using (var session = Workshop.Open(account => Workshop.OnlyVisitors(account, Workshop.Visitor(0, gold: 25))))
@@ -141,6 +164,31 @@ public class WorkshopTests
             PalacePlay.TapWorld(session, Workshop.Bench.GetComponentInParent<RoomBehaviour>().transform.position);
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("Gold: 600") && session.ScreenLines().Contains("StorageBarCount: 6 / 50"));
             Assert.Empty(Workshop.Mill(session).queue);
+        }
+    }
+
+    // The server refuses the collection (the mill is gone from its account for a while): the bag comes back for another try.
+    [Fact]
+    public void AGoldBagWhoseCollectionFailedComesBack()
+    {
+        using (var session = Workshop.Open(account =>
+        {
+            account.workbenches.Last().lastCollectTime = DateTime.UtcNow.AddMinutes(-10);
+            account.workbenches.Last().visualizedReward = new CurrencyAmount(Currency.GOLD, 100);
+            Workshop.OnlyVisitors(account);
+        }))
+        {
+            PalacePlay.Expect(session, () => Workshop.Bench.GoldBag != null);
+            var mill = Workshop.Mill(session);
+            session.Server.Account.workbenches.Clear();
+            Workshop.TapBag(session, Workshop.Bench.GoldBag);
+            PalacePlay.Expect(session, () => Game.Find("PopupWindow") != null && PopupWindow.Instance.Stage == BaseWindow.ShowStage.Opened);
+            session.Game.Tap("CloseButton");
+            session.Server.Account.workbenches.Add(mill);
+
+            PalacePlay.Expect(session, () => Workshop.Bench.GoldBag != null);
+            Workshop.TapBag(session, Workshop.Bench.GoldBag);
+            PalacePlay.Expect(session, () => session.ScreenLines().Contains("Gold: 600"));
         }
     }
 

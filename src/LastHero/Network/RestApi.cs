@@ -568,7 +568,8 @@ namespace LastHero.Network
         /// <summary>
         /// Собрать накопившуюся ценность в кошелек
         /// </summary>
-        public void CollectWorkbenchReward(string workbenchId, Action<WorkbenchCollectData> callback)
+        public void CollectWorkbenchReward(string workbenchId, Action<WorkbenchCollectData> callback,
+            Action<int, ErrorMessage> fail = null, Action complete = null)
         {
             Post<WorkbenchCollectData>(HeroPath + "workbench/" + workbenchId + "/collect",
                 (code, data) =>
@@ -576,7 +577,7 @@ namespace LastHero.Network
                     WorkbenchesStorage.Update(data.workbench);
                     Wallet.Donate(data.collectedReward);
                     callback?.Invoke(data);
-                });
+                }, fail, complete);
         }
 
         /// <summary>
