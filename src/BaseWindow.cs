@@ -50,6 +50,7 @@ public abstract class BaseWindow : ExEvent.EventBehaviour
 
         if (now || _windowAnimator == null)
         {
+            Stage = ShowStage.Closing;
             OnAnimationCloseComplete();
             Stage = ShowStage.Closed;
         }

@@ -56,6 +56,7 @@ public class MapMissionBattleTimer : MonoBehaviour
 
     private void OnEnable()
     {
+        _mapMission = GetComponentInParent<MapMission>();
         if (!_mapMission)
             return;
 

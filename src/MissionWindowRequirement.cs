@@ -22,6 +22,15 @@ public class MissionWindowRequirement : MonoBehaviour, IPointerClickHandler
     {
         gameObject.SetActive(true);
 
+        if (_lastObserver != null)
+        {
+            _lastObserver.RemoveAllListeners(this);
+        }
+        if (_heroData != null)
+        {
+            Heroes.ObserveHeroClass(_heroData).RemoveAllListeners(this);
+        }
+
         _resourceData = null;
         _heroData = heroAmount.hero;
         _slotImage.gameObject.SetActive(false);
@@ -40,6 +49,11 @@ public class MissionWindowRequirement : MonoBehaviour, IPointerClickHandler
     public bool BindTo(ResourceAmount resAmount)
     {
         gameObject.SetActive(true);
+
+        if (_heroData != null)
+        {
+            Heroes.ObserveHeroClass(_heroData).RemoveAllListeners(this);
+        }
 
         _heroData = null;
         _resourceData = resAmount.resource;

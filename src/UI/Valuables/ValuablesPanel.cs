@@ -143,6 +143,9 @@ namespace UI.Valuables
                 case WindowType.WorkbenchWindow:
                     IsShort = false;
                     break;
+                case WindowType.MapMainWindow:
+                    IsMiddle = false;
+                    break;
             }
 
             RefreshAnimation();
@@ -243,7 +246,10 @@ namespace UI.Valuables
             Vector2 offsetPosition = new Vector2(-PanelAnimationXOffset, 0);
 
             _leftWorkersPanel.anchoredPosition = offsetPosition;
-            _leftStoragePanel.anchoredPosition = offsetPosition;
+            if (_leftStoragePanel != null)
+            {
+                _leftStoragePanel.anchoredPosition = offsetPosition;
+            }
             _leftGoldPanel.anchoredPosition = offsetPosition;
             _leftCryPanel.anchoredPosition = offsetPosition;
             _leftMoodPanel.anchoredPosition = offsetPosition;
