@@ -11,6 +11,7 @@ public class QuestProgressIndicator : MonoBehaviour
     private Image _progress;
 
     private Tween _mainTween;
+    private bool _isHighAmplitude;
 
 
     void Awake()
@@ -44,7 +45,7 @@ public class QuestProgressIndicator : MonoBehaviour
         {
             HighAmplitudeTween();
         }
-        else if (_mainTween == null)
+        else if (_mainTween == null || _isHighAmplitude)
         {
             LowAmplitudeTween();
         }
@@ -53,6 +54,7 @@ public class QuestProgressIndicator : MonoBehaviour
     private void LowAmplitudeTween()
     {
         if(_mainTween != null) _mainTween.Kill();
+        _isHighAmplitude = false;
 
         transform.localScale = Vector3.one;
         _mainTween = transform.DOScale(1.05f, 2.0f).SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo);
@@ -61,6 +63,7 @@ public class QuestProgressIndicator : MonoBehaviour
     private void HighAmplitudeTween()
     {
         if (_mainTween != null) _mainTween.Kill();
+        _isHighAmplitude = true;
 
         transform.localScale = Vector3.one;
         _mainTween = transform.DOScale(1.1f, 1.0f).SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo);

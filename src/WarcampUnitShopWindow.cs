@@ -91,6 +91,6 @@ public class WarcampUnitShopWindow : BaseWindow
 									  {
 										  _isRequesting = false;
 										  unit.transform.BumpTween();
-									  });
+									  }, null, () => _isRequesting = false);
 	}
 }

@@ -423,7 +423,8 @@ namespace LastHero.Network
         /// <summary>
         /// Тренировать героя в лагере
         /// </summary>
-        public void TrainHero(HeroItem hero, Action<TrainHeroData> callback = null)
+        public void TrainHero(HeroItem hero, Action<TrainHeroData> callback = null,
+            Action<int, ErrorMessage> fail = null, Action complete = null)
         {
             Dictionary<string, string> parameters = new Dictionary<string, string>
             {
@@ -438,7 +439,7 @@ namespace LastHero.Network
                     Wallet.WithdrawResource(withdrawnResources);
                     _questsManager.HeroTrained(data.hero.resourceId);
                     callback?.Invoke(data);
-                });
+                }, fail, complete);
         }
 
         /// <summary>
