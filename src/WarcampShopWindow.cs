@@ -85,6 +85,6 @@ public class WarcampShopWindow : BaseWindow
 										  (BuyWarcampPartData data) =>
 										  {
 											  _isRequesting = false;
-										  });
+										  }, null, () => _isRequesting = false);
 	}
 }

@@ -602,7 +602,8 @@ namespace LastHero.Network
         /// <summary>
         /// Купить часть лагеря и улучшить его
         /// </summary>
-        public void BuyWarcampPart(WarcampPartItem part, Action<BuyWarcampPartData> callback)
+        public void BuyWarcampPart(WarcampPartItem part, Action<BuyWarcampPartData> callback,
+            Action<int, ErrorMessage> fail = null, Action complete = null)
         {
             Dictionary<string, string> parameters = new Dictionary<string, string>
             {
@@ -616,7 +617,7 @@ namespace LastHero.Network
                     Wallet.WithdrawResource(data.withdrawnResources);
                     Palace.Refresh(data.palace);
                     callback?.Invoke(data);
-                });
+                }, fail, complete);
         }
 
         /// <summary>
