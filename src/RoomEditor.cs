@@ -114,7 +114,7 @@ public class RoomEditor : Singleton<RoomEditor>
                         UI.Valuables.SourceCamtype.World));
 
                     FinishEdit();
-                }, null, null);
+                }, null, () => waitingForNetworkSync = false);
             }
             else
             {
@@ -131,7 +131,7 @@ public class RoomEditor : Singleton<RoomEditor>
 
                     ExEvent.ValuablesEvents.VisExp.Call(new UI.Valuables.ExpGained(worldDecorationPosition, gainedExp,
                         UI.Valuables.SourceCamtype.World));
-                });
+                }, null, () => waitingForNetworkSync = false);
             }
         }
     }

@@ -224,6 +224,27 @@ public class PalaceRoomEditorTests
         }
     }
 
+    // A buy the server refuses leaves the item in hand: moved again, it can be put back.
+    [Fact]
+    public void ABuyRefusedByTheServerLeavesTheItemToPutBack()
+    {
+        using (var session = PalacePlay.Open())
+        {
+            OpenShop(session, "DecorationShopButton");
+            var bench = ChooseForTheSimpleRoom(session, PalacePlay.ShopItem("Bench"));
+            // The gold was spent elsewhere since the shop opened.
+            PalacePlay.SetGold(session.Server.Account, 0);
+            PalacePlay.Expect(session, () => Shows("RoomEditorAcceptItemButton"));
+            session.Game.Tap("RoomEditorAcceptItemButton");
+            PalacePlay.Expect(session, () => session.Requests.Contains("POST /lasthero/user/1.0/palace/decoration/buy 400"));
+
+            PalacePlay.Drag(session, CellCentre(bench.GetPosition.x, 0), CellCentre(0, 0));
+            PalacePlay.Expect(session, () => Shows("RoomEditorStorageItemButton"));
+            session.Game.Tap("RoomEditorStorageItemButton");
+            Assert.DoesNotContain(SimpleRoom.GetComponentsInChildren<RoomDecoration>(), d => !d.IsBought);
+        }
+    }
+
     [Fact]
     public void RoomWithAWorkbenchRefusesASecondOne()
     {

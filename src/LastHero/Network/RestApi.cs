@@ -181,7 +181,8 @@ namespace LastHero.Network
         /// <summary>
         /// Купить декорацию
         /// </summary>
-        public void BuyDecoration(string resourceId, CurrencyAmount price, Action<BuyDecorationData> callback)
+        public void BuyDecoration(string resourceId, CurrencyAmount price, Action<BuyDecorationData> callback,
+            Action<int, ErrorMessage> fail = null, Action complete = null)
         {
             Dictionary<string, string> parameters = new Dictionary<string, string>
             {
@@ -197,7 +198,7 @@ namespace LastHero.Network
                     _questsManager.DecorationBought(resourceId);
 
                     callback?.Invoke(data);
-                });
+                }, fail, complete);
         }
 
         /// <summary>
