@@ -94,27 +94,27 @@ namespace LastHero.Network
 
         private bool IsPlayServicesAvailable()
         {
-            int foo = -1;
+            int availability = -1;
             try
             {
                 AndroidJavaClass apiClass = new AndroidJavaClass("com.google.android.gms.common.GoogleApiAvailability");
                 AndroidJavaObject api = apiClass.CallStatic<AndroidJavaObject>("getInstance");
                 var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
                 var activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-                foo = api.Call<int>("isGooglePlayServicesAvailable", activity);
+                availability = api.Call<int>("isGooglePlayServicesAvailable", activity);
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
             }
 
-            if (foo != 0)
+            if (availability != 0)
             {
                 var wasAuth = !string.IsNullOrEmpty(SettingsManager.GooglePlayId);
-                Debug.LogException(new Exception("GooglePlayGames check failed with value == " + foo + ", wasauth == " + wasAuth));
+                Debug.LogException(new Exception("GooglePlayGames check failed with value == " + availability + ", wasauth == " + wasAuth));
             }
 
-            return foo == 0;
+            return availability == 0;
         }
 
         private void AuthAndroidAnonymously()

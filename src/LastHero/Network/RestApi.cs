@@ -553,11 +553,11 @@ namespace LastHero.Network
         /// <summary>
         /// Визуализировать накопившуюся ценность
         /// </summary>
-        public void VisualizeWorkbenchReward(string workbenchId, long notV, Action<WorkbenchData> callback)
+        public void VisualizeWorkbenchReward(string workbenchId, long amount, Action<WorkbenchData> callback)
         {
             Dictionary<string, string> parameters = new Dictionary<string, string>
             {
-                {"amount", notV.ToString()}
+                {"amount", amount.ToString()}
             };
             Post<WorkbenchData>(HeroPath + "workbench/" + workbenchId + "/visualize", parameters,
                 (code, data) =>

@@ -153,12 +153,12 @@ namespace LastHero.Network.Data
         public int GetTotalTime()
         {
             var totalTime = 0;
-            foreach (var wb in queue)
+            foreach (var slot in queue)
             {
-                if (wb.IsComplete)
+                if (slot.IsComplete)
                     continue;
                 
-                var secLeft = (wb.completeAt - NetworkManager.ServerTime).TotalSecondsInt();
+                var secLeft = (slot.completeAt - NetworkManager.ServerTime).TotalSecondsInt();
                 totalTime += secLeft;
             }
 
