@@ -406,7 +406,7 @@ namespace LastHero.Network
                 }
             };
 
-            var hrequest = SendWithHeaders(request);
+            SendWithHeaders(request);
         }
 
         private IEnumerator QueuePostWorker()
@@ -446,7 +446,7 @@ namespace LastHero.Network
 
         private void GetTimeFromServer()
         {
-            var req = SendWithHeaders(new RequestData<TimeData>
+            SendWithHeaders(new RequestData<TimeData>
             {
                 method = HTTPMethods.Get,
                 url = HeroPath + "time",

@@ -93,8 +93,7 @@ namespace LastHero.Network
             {
                 try
                 {
-                    var msg = JsonConvert.DeserializeObject<ErrorMessage>(text);
-                    return msg;
+                    return JsonConvert.DeserializeObject<ErrorMessage>(text);
                 }
                 catch (Exception e)
                 {
