@@ -17,54 +17,54 @@ namespace Managers
 
         public static void RescheduleCraft()
         {
-            int lastCooldown = SettingsManager.GetLastPushId(PushType.Craft);
+            int lastPushId = SettingsManager.GetLastPushId(PushType.Craft);
 
-            if (lastCooldown != -1)
+            if (lastPushId != -1)
             {
-                CancelLocal(lastCooldown);
+                CancelLocal(lastPushId);
             }
 
-            int mint = 0;
+            int maxTime = 0;
 
             foreach (var wb in WorkbenchesStorage.GetAllWorkbenches())
             {
                 int t = wb.GetTotalTime();
-                mint = Mathf.Max(mint, t);
+                maxTime = Mathf.Max(maxTime, t);
             }
 
-            if (mint < 300)
+            if (maxTime < 300)
             {
                 return;
             }
 
-            lastCooldown = Schedule(mint, TranslationManager.GetTranslation("push.craftcompleted"));
-            SettingsManager.SetLastPushId(PushType.Craft, lastCooldown);
+            lastPushId = Schedule(maxTime, TranslationManager.GetTranslation("push.craftcompleted"));
+            SettingsManager.SetLastPushId(PushType.Craft, lastPushId);
         }
 
         public static void RescheduleMissions()
         {
-            int lastCooldown = SettingsManager.GetLastPushId(PushType.Missions);
+            int lastPushId = SettingsManager.GetLastPushId(PushType.Missions);
 
-            if (lastCooldown != -1)
+            if (lastPushId != -1)
             {
-                CancelLocal(lastCooldown);
+                CancelLocal(lastPushId);
             }
 
-            int mint = 0;
+            int maxTime = 0;
 
             foreach (var m in Missions.GetAllMissions())
             {
                 int t = m.GetTotalTime();
-                mint = Mathf.Max(mint, t);
+                maxTime = Mathf.Max(maxTime, t);
             }
 
-            if (mint < 300)
+            if (maxTime < 300)
             {
                 return;
             }
 
-            lastCooldown = Schedule(mint, TranslationManager.GetTranslation("push.missionscompleted"));
-            SettingsManager.SetLastPushId(PushType.Missions, lastCooldown);
+            lastPushId = Schedule(maxTime, TranslationManager.GetTranslation("push.missionscompleted"));
+            SettingsManager.SetLastPushId(PushType.Missions, lastPushId);
         }
 
         private void RescheduleRetention()
