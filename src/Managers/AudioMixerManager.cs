@@ -39,7 +39,7 @@ namespace Managers
 			ShutterInterstitial.OnBeginShow += OnShutterBeginShow;
 			ShutterInterstitial.OnBeginHide += OnShutterBeginHide;
 			StartCoroutine(PalaceCameraMixer());
-			CheckScene(SceneManager.GetActiveScene().name.ToString());
+			CheckScene(SceneManager.GetActiveScene().name);
 		}
 
 		private void OnShutterBeginShow()
@@ -85,11 +85,11 @@ namespace Managers
 				return;
 			}
 
-			float closenessRatio = Mathf.Clamp01((_worldCamera.orthographicSize - min) / 8.85f);
-			float farnessRatio = 1f - closenessRatio;
+			float farnessRatio = Mathf.Clamp01((_worldCamera.orthographicSize - min) / 8.85f);
+			float closenessRatio = 1f - farnessRatio;
 			_mixer.TransitionToSnapshots(
 				new AudioMixerSnapshot[] { _normalFarSnapshot, _normalCloseSnapshot },
-				new float[] { closenessRatio, farnessRatio }, 0.5f);
+				new float[] { farnessRatio, closenessRatio }, 0.5f);
 		}
 
 		[ExEventHandler(typeof(WindowIsOpening))]
