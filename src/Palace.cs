@@ -12,7 +12,7 @@ public class Palace
 {
 	public static readonly Utility.ValueDelegate<PalaceData> Data = new Utility.ValueDelegate<PalaceData>(PalaceData.Empty);
 	public static readonly BehaviorSubject<PalaceData> PalaceUpdateStream = new BehaviorSubject<PalaceData>(Data.Value);
-	public static readonly IObservable<int> LevelStream = Observable.Select<PalaceData, int>((IObservable<PalaceData>) PalaceUpdateStream, (Func<PalaceData, int>) ((PalaceData p) => p.level));
+	public static readonly IObservable<int> LevelStream = PalaceUpdateStream.Select(p => p.level);
 	public static readonly ReactiveProperty<int> WorkersCount = new ReactiveProperty<int>(0);
 	private static Tweener _expTween;
 	private static PalaceConstructorData _constructorData;
@@ -22,22 +22,22 @@ public class Palace
 
 	static Palace()
 	{
-		ObservableExtensions.Subscribe<PalaceData>((IObservable<PalaceData>) PalaceUpdateStream, (Action<PalaceData>) delegate(PalaceData data)
+		PalaceUpdateStream.Subscribe(delegate(PalaceData data)
 			{
-				Palace.WorkersCount.Value = data.workers;
+				WorkersCount.Value = data.workers;
 			});
 	}
 
 	public static IObservable<RoomData> ObserveUniqueRoom(UniqueRoomItem resource)
 	{
-		return Observable.Where<RoomData>((IObservable<RoomData>) Palace.uniqueRooms.GetOrUpdate<string, BehaviorSubject<RoomData>>(resource.ResourceId, (Func<BehaviorSubject<RoomData>>) (() => new BehaviorSubject<RoomData>((RoomData) null))), (Func<RoomData, bool>) ((RoomData a) => a != null));
+		return uniqueRooms.GetOrUpdate(resource.ResourceId, () => new BehaviorSubject<RoomData>(null)).Where(a => a != null);
 	}
 
 	public static void Refresh(PalaceData data)
 	{
-		Palace.Data.Value = data;
-		Palace.PalaceUpdateStream.OnNext(Palace.Data.Value);
-		ExEvent.PalaceEvents.PalaceDataUpdated.Call(Palace.Data.Value);
+		Data.Value = data;
+		PalaceUpdateStream.OnNext(Data.Value);
+		ExEvent.PalaceEvents.PalaceDataUpdated.Call(Data.Value);
 	}
 
 	public static void Refresh(PalaceData data, List<RoomData> rooms)
@@ -46,66 +46,66 @@ public class Palace
 		{
 			return;
 		}
-		Palace.Reset();
-		Palace.Data.Value = data;
-		Palace.PalaceUpdateStream.OnNext(Palace.Data.Value);
-		ExEvent.PalaceEvents.PalaceDataUpdated.Call(Palace.Data.Value);
+		Reset();
+		Data.Value = data;
+		PalaceUpdateStream.OnNext(Data.Value);
+		ExEvent.PalaceEvents.PalaceDataUpdated.Call(Data.Value);
 		foreach (RoomData roomData in rooms)
 		{
-			Palace._rooms.Add(roomData.position, roomData);
-			Palace._roomsById.Add(roomData.id, roomData);
-			Palace.OnNextUniqRoom(roomData);
+			_rooms.Add(roomData.position, roomData);
+			_roomsById.Add(roomData.id, roomData);
+			OnNextUniqRoom(roomData);
 		}
 	}
 
 	public static void Reset()
 	{
-		Palace._rooms.Clear();
-		Palace._roomsById.Clear();
-		Palace.Data.Value = PalaceData.Empty;
+		_rooms.Clear();
+		_roomsById.Clear();
+		Data.Value = PalaceData.Empty;
 	}
 
 	public static RoomData GetRoom(IVector2 cell)
 	{
-		if (!Palace._rooms.ContainsKey(cell))
+		if (!_rooms.ContainsKey(cell))
 		{
 			return null;
 		}
-		return Palace._rooms[cell];
+		return _rooms[cell];
 	}
 
 	public static RoomData GetRoom(string id)
 	{
-		if (!Palace._roomsById.ContainsKey(id))
+		if (!_roomsById.ContainsKey(id))
 		{
 			return null;
 		}
-		return Palace._roomsById[id];
+		return _roomsById[id];
 	}
 
 	public static List<RoomData> GetAllRooms()
 	{
-		return Enumerable.ToList<RoomData>(Palace._rooms.Values);
+		return _rooms.Values.ToList();
 	}
 
 	public static void UpdateRoomData(RoomData data)
 	{
-		Palace._rooms[data.position] = data;
-		Palace._roomsById[data.id] = data;
-		Palace.OnNextUniqRoom(data);
+		_rooms[data.position] = data;
+		_roomsById[data.id] = data;
+		OnNextUniqRoom(data);
 	}
 
 	public static void AddSingleRoom(RoomData newRoom)
 	{
-		Palace._rooms.Add(newRoom.position, newRoom);
-		Palace._roomsById.Add(newRoom.id, newRoom);
-		Palace.OnNextUniqRoom(newRoom);
+		_rooms.Add(newRoom.position, newRoom);
+		_roomsById.Add(newRoom.id, newRoom);
+		OnNextUniqRoom(newRoom);
 	}
 
 	public static Dictionary<string, List<IVector2>> GetAllBusyCells(bool withAdditionalRoomCells = false, bool excludeDisabled = false)
 	{
 		Dictionary<string, List<IVector2>> dictionary = new Dictionary<string, List<IVector2>>();
-		using (Dictionary<IVector2, RoomData>.ValueCollection.Enumerator enumerator = Palace._rooms.Values.GetEnumerator())
+		using (Dictionary<IVector2, RoomData>.ValueCollection.Enumerator enumerator = _rooms.Values.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -137,17 +137,17 @@ public class Palace
 
 	public static PalaceData GetPalace()
 	{
-		return Palace.Data.Value;
+		return Data.Value;
 	}
 
 	public static PalaceConstructorData GetConstructor()
 	{
-		return Palace._constructorData;
+		return _constructorData;
 	}
 
 	public static void UpdateConstructor(PalaceConstructorData c)
 	{
-		Palace._constructorData = c;
+		_constructorData = c;
 		ExEvent.PalaceEvents.PalaceConstructorDataUpdated.Call(c);
 	}
 
@@ -157,22 +157,21 @@ public class Palace
 		{
 			return;
 		}
-		BehaviorSubject<RoomData> orUpdate = Palace.uniqueRooms.GetOrUpdate(room.resourceId, (Func<BehaviorSubject<RoomData>>) (() => new BehaviorSubject<RoomData>((RoomData) null)));
-		orUpdate.OnNext(room);
+		uniqueRooms.GetOrUpdate(room.resourceId, () => new BehaviorSubject<RoomData>(null)).OnNext(room);
 	}
 
 	public static CurrencyAmount CalculatePriceMooded(CurrencyAmount resourcePrice)
 	{
-	return new CurrencyAmount(resourcePrice.name, Mathf.FloorToInt((float)Palace.Data.Value.priceMoodMultiplier * resourcePrice.amount));
+		return new CurrencyAmount(resourcePrice.name, Mathf.FloorToInt(Data.Value.priceMoodMultiplier * resourcePrice.amount));
 	}
 
 	public static void MoveRoom(RoomData room)
 	{
-		RoomData roomData = Palace._roomsById[room.id];
-		Palace._roomsById.Remove(room.id);
-		Palace._rooms.Remove(roomData.position);
+		RoomData roomData = _roomsById[room.id];
+		_roomsById.Remove(room.id);
+		_rooms.Remove(roomData.position);
 		room.InternalAddDecorations(roomData);
-		Palace._rooms.Add(room.position, room);
-		Palace._roomsById.Add(room.id, room);
+		_rooms.Add(room.position, room);
+		_roomsById.Add(room.id, room);
 	}
 }
