@@ -104,35 +104,31 @@ public class Palace
 
 	public static Dictionary<string, List<IVector2>> GetAllBusyCells(bool withAdditionalRoomCells = false, bool excludeDisabled = false)
 	{
-		Dictionary<string, List<IVector2>> dictionary = new Dictionary<string, List<IVector2>>();
-		using (Dictionary<IVector2, RoomData>.ValueCollection.Enumerator enumerator = _rooms.Values.GetEnumerator())
+		Dictionary<string, List<IVector2>> busyCells = new Dictionary<string, List<IVector2>>();
+		foreach (RoomData room in _rooms.Values)
 		{
-			while (enumerator.MoveNext())
+			if (excludeDisabled && !room.enabled)
 			{
-				RoomData room = enumerator.Current;
-				if (excludeDisabled && !room.enabled)
+				continue;
+			}
+			busyCells.Add(room.id, new List<IVector2>
+			{
+				room.position
+			});
+			if (withAdditionalRoomCells && room.IsUnique)
+			{
+				UniqueRoomItem uniqueRoom = UniformItemDatabase.GetRoomById(room.resourceId);
+				foreach (IVector2 offset in uniqueRoom.AdditionalBusyCells)
 				{
-					continue;
-				}
-				dictionary.Add(room.id, new List<IVector2>
-				{
-					room.position
-				});
-				if (withAdditionalRoomCells && room.IsUnique)
-				{
-					UniqueRoomItem roomById = UniformItemDatabase.GetRoomById(room.resourceId);
-					foreach (IVector2 vector2 in roomById.AdditionalBusyCells)
+					if (offset.x == 0 && offset.y == 0)
 					{
-						if (vector2.x == 0 && vector2.y == 0)
-						{
-							continue;
-						}
-						dictionary[room.id].Add(room.position + vector2);
+						continue;
 					}
+					busyCells[room.id].Add(room.position + offset);
 				}
 			}
 		}
-		return dictionary;
+		return busyCells;
 	}
 
 	public static PalaceData GetPalace()
@@ -167,10 +163,10 @@ public class Palace
 
 	public static void MoveRoom(RoomData room)
 	{
-		RoomData roomData = _roomsById[room.id];
+		RoomData oldRoom = _roomsById[room.id];
 		_roomsById.Remove(room.id);
-		_rooms.Remove(roomData.position);
-		room.InternalAddDecorations(roomData);
+		_rooms.Remove(oldRoom.position);
+		room.InternalAddDecorations(oldRoom);
 		_rooms.Add(room.position, room);
 		_roomsById.Add(room.id, room);
 	}
