@@ -12,7 +12,7 @@ public static class SettingsManager
 	private const string LANGUAGE = "lang";
 	private const string PUSH = "push_";
 
-	public static bool Susic
+	public static bool Music
 	{
 		get
 		{
