@@ -40,10 +40,9 @@ public class RoomEditorItemButtons : MonoBehaviour
 		CancelButton.onClick.AddListener(OnCancelButtonClick);
 		StorageButton.onClick.AddListener(OnStorageButtonClick);
 		_itemButtons.gameObject.SetActive(value: false);
-		RectTransform[] arrows = _arrows;
-		foreach (RectTransform rectTransform in arrows)
+		foreach (RectTransform arrow in _arrows)
 		{
-			rectTransform.gameObject.SetActive(value: false);
+			arrow.gameObject.SetActive(value: false);
 		}
 	}
 
@@ -68,17 +67,17 @@ public class RoomEditorItemButtons : MonoBehaviour
 
 	public void Show(RoomDecoration decoration, bool accept, bool cancel, bool storage)
 	{
-		Vector3 viewportPoint = worldCamera.WorldToViewportPoint(decoration.WorldTopPosition);
-		Vector3 viewportPoint2 = worldCamera.WorldToViewportPoint(decoration.WorldBottomPosition);
-		Vector3 viewportPoint3 = worldCamera.WorldToViewportPoint(decoration.WorldLeftPosition);
-		Vector3 viewportPoint4 = worldCamera.WorldToViewportPoint(decoration.WorldRightPosition);
-		bool flag = viewportPoint.y > 0.8f;
-		Vector3 screen = (flag ? viewportPoint2 : viewportPoint);
+		Vector3 top = worldCamera.WorldToViewportPoint(decoration.WorldTopPosition);
+		Vector3 bottom = worldCamera.WorldToViewportPoint(decoration.WorldBottomPosition);
+		Vector3 left = worldCamera.WorldToViewportPoint(decoration.WorldLeftPosition);
+		Vector3 right = worldCamera.WorldToViewportPoint(decoration.WorldRightPosition);
+		bool preferBottom = top.y > 0.8f;
+		Vector3 screen = (preferBottom ? bottom : top);
 		Vector2 anchoredPosition = GetAnchoredPosition(screen);
-		anchoredPosition.y += (float)(flag ? (-1) : 1) * _itemButtons.rect.height;
+		anchoredPosition.y += (preferBottom ? -1 : 1) * _itemButtons.rect.height;
 		_itemButtons.anchoredPosition = anchoredPosition;
-		_pipkaBottom.SetActive(!flag);
-		_pipkaTop.SetActive(flag);
+		_pipkaBottom.SetActive(!preferBottom);
+		_pipkaTop.SetActive(preferBottom);
 		AcceptButton.gameObject.SetActive(accept);
 		CancelButton.gameObject.SetActive(cancel);
 		StorageButton.gameObject.SetActive(storage);
@@ -88,7 +87,7 @@ public class RoomEditorItemButtons : MonoBehaviour
 			CancelButton.interactable = true;
 			StorageButton.interactable = true;
 		});
-		SetupArrows(viewportPoint3, viewportPoint, viewportPoint4, viewportPoint2, flag);
+		SetupArrows(left, top, right, bottom, preferBottom);
 		LayoutRebuilder.ForceRebuildLayoutImmediate(_itemButtons);
 	}
 
@@ -109,16 +108,16 @@ public class RoomEditorItemButtons : MonoBehaviour
 		{
 			_arrows[3].anchoredPosition = GetAnchoredPosition(bottom);
 		}
-		float num = 0f;
+		float delay = 0f;
 		for (int i = 0; i < 4; i++)
 		{
 			if ((!preferBottom || i != 3) && (preferBottom || i != 1))
 			{
-				GameObject gameObject = _arrows[i].gameObject;
-				gameObject.SetActive(value: true);
-				gameObject.transform.localScale = Vector3.zero;
-				gameObject.transform.DOScale(Vector3.one, 0.2f).SetDelay(num);
-				num += 0.05f;
+				GameObject arrow = _arrows[i].gameObject;
+				arrow.SetActive(value: true);
+				arrow.transform.localScale = Vector3.zero;
+				arrow.transform.DOScale(Vector3.one, 0.2f).SetDelay(delay);
+				delay += 0.05f;
 			}
 		}
 	}
