@@ -47,8 +47,7 @@ public class ShopWindow : BaseWindow
 
 	private void SetupCategoriesButtons()
 	{
-		ShopCategoryTab[] componentsInChildren = base.transform.GetComponentsInChildren<ShopCategoryTab>();
-		foreach (ShopCategoryTab btn in componentsInChildren)
+		foreach (ShopCategoryTab btn in base.transform.GetComponentsInChildren<ShopCategoryTab>())
 		{
 			StorageCategoryType type = btn.Type;
 			categoryButtons.Add(type, btn);
@@ -116,16 +115,16 @@ public class ShopWindow : BaseWindow
 			List<BaseRoomItem> items = UniformItemDatabase.GetRoomItems(currentCategory);
 			items.Sort(delegate(BaseRoomItem l1, BaseRoomItem l2)
 			{
-				int num = l1.Level.CompareTo(l2.Level);
-				if (num == 0)
+				int result = l1.Level.CompareTo(l2.Level);
+				if (result == 0)
 				{
-					num = l1.Rank.CompareTo(l2.Rank);
+					result = l1.Rank.CompareTo(l2.Rank);
 				}
-				if (num == 0)
+				if (result == 0)
 				{
-					num = l1.Price.amount.CompareTo(l2.Price.amount);
+					result = l1.Price.amount.CompareTo(l2.Price.amount);
 				}
-				return num;
+				return result;
 			});
 			SpawnButtons(items, delegate(StorageItemButton button, BaseRoomItem item)
 			{
@@ -142,47 +141,47 @@ public class ShopWindow : BaseWindow
 		{
 			return;
 		}
-		int num = list.Count - itemButtons.Count;
-		for (int i = 0; i < num; i++)
+		int missing = list.Count - itemButtons.Count;
+		for (int i = 0; i < missing; i++)
 		{
 			CreateButton();
 		}
-		int num2 = 0;
+		int index = 0;
 		foreach (T item in list)
 		{
-			itemButtons[num2].gameObject.SetActive(value: true);
-			act(itemButtons[num2], item);
-			itemButtons[num2].gameObject.ElasticUIShow(num2);
-			num2++;
+			itemButtons[index].gameObject.SetActive(value: true);
+			act(itemButtons[index], item);
+			itemButtons[index].gameObject.ElasticUIShow(index);
+			index++;
 		}
 	}
 
-	public void OnClickItem(BaseRoomItem _resource)
+	public void OnClickItem(BaseRoomItem resource)
 	{
 		if (!isClosing && interactable)
 		{
 			interactable = false;
 			SharedAudio.Play(_itemSelectSound);
-			if (_resource is ColorItem || _resource is WallpaperItem)
+			if (resource is ColorItem || resource is WallpaperItem)
 			{
 				Debug.LogWarning("Create temp item");
-				DecorationItemData item = new DecorationItemData(AbstractRoomItemData.FAKE_ID, null, _resource.ResourceId);
+				DecorationItemData item = new DecorationItemData(AbstractRoomItemData.FAKE_ID, null, resource.ResourceId);
 				Close();
 				ExEvent.StorageEvents.ItemChoosed.Call(item);
 			}
-			else if (isStorageSelected && DecorationsStorage.GetStorageCount(_resource.ResourceId) > 0)
+			else if (isStorageSelected && DecorationsStorage.GetStorageCount(resource.ResourceId) > 0)
 			{
-				DecorationItemData firstStorageItem = DecorationsStorage.GetFirstStorageItem(_resource);
+				DecorationItemData firstStorageItem = DecorationsStorage.GetFirstStorageItem(resource);
 				Close();
 				ExEvent.StorageEvents.ItemChoosed.Call(firstStorageItem);
 			}
 			else
 			{
-				DecorationItemData item2 = new DecorationItemData(AbstractRoomItemData.FAKE_ID, null, _resource.ResourceId);
-				if (Wallet.Enough(_resource.Price))
+				DecorationItemData shopItem = new DecorationItemData(AbstractRoomItemData.FAKE_ID, null, resource.ResourceId);
+				if (Wallet.Enough(resource.Price))
 				{
 					Close();
-					ExEvent.StorageEvents.ItemChoosed.Call(item2);
+					ExEvent.StorageEvents.ItemChoosed.Call(shopItem);
 				}
 				else
 				{
@@ -194,7 +193,7 @@ public class ShopWindow : BaseWindow
 
 	private void CreateButton()
 	{
-		StorageItemButton component = UnityEngine.Object.Instantiate(ItemPrefab.gameObject, ItemsParent.position, Quaternion.identity, ItemsParent).GetComponent<StorageItemButton>();
-		itemButtons.Add(component);
+		StorageItemButton button = UnityEngine.Object.Instantiate(ItemPrefab.gameObject, ItemsParent.position, Quaternion.identity, ItemsParent).GetComponent<StorageItemButton>();
+		itemButtons.Add(button);
 	}
 }

@@ -64,16 +64,16 @@ public class WorkbenchShopWindow : BaseWindow
         List<WorkbenchItem> workbenches = new List<WorkbenchItem>(UniformItemDatabase.GetWorkbenches());
         workbenches.Sort(delegate(WorkbenchItem l1, WorkbenchItem l2)
         {
-            int num = l1.Level.CompareTo(l2.Level);
-            if (num == 0)
+            int result = l1.Level.CompareTo(l2.Level);
+            if (result == 0)
             {
-                num = l1.Rank.CompareTo(l2.Rank);
+                result = l1.Rank.CompareTo(l2.Rank);
             }
-            if (num == 0)
+            if (result == 0)
             {
-                num = l1.Price.amount.CompareTo(l2.Price.amount);
+                result = l1.Price.amount.CompareTo(l2.Price.amount);
             }
-            return num;
+            return result;
         });
 
         for (int i = slots.Count; i < workbenches.Count; i++)
