@@ -118,13 +118,13 @@ public class RoomCollectablesInfo : MonoBehaviour
         var count = _visibleIcons.Count;
         float startX = -(0.7f* (count -1))/2f;
         int i = 0;
-        foreach (var orderIconIndex in _orderedTypes)
+        foreach (var type in _orderedTypes)
         {
-            if (!_visibleIcons.ContainsKey(orderIconIndex))
+            if (!_visibleIcons.ContainsKey(type))
             {
                 continue;
             }
-            var go = _visibleIcons[orderIconIndex];
+            var go = _visibleIcons[type];
             go.transform.localPosition = new Vector3(startX + i*0.7f, 0 , 0);
             i ++;
         }

@@ -38,14 +38,14 @@ public class WorkbenchWindow : BaseWindow {
         LinkedList<WorkbenchProductionSlot> foundSlots = new LinkedList<WorkbenchProductionSlot>();
         for (var i = 0; i < SlotsRoot.transform.childCount; i++) {
             var slotTransform = SlotsRoot.transform.GetChild(i);
-            var slotTypeRequest = slotTransform.GetComponent<WorkbenchProductionSlot>();
-            if(slotTypeRequest == null)
+            var slot = slotTransform.GetComponent<WorkbenchProductionSlot>();
+            if(slot == null)
                 continue;
-            foundSlots.AddLast(slotTypeRequest);
+            foundSlots.AddLast(slot);
 
             int index = foundSlots.Count - 1;
-            slotTypeRequest.OnSpeedupButtonClick += () => { SpeedupProductionButtonClick(index); };
-            slotTypeRequest.OnDeleteButtonClick += () => { DeleteFromQueueButtonClick(index); };
+            slot.OnSpeedupButtonClick += () => { SpeedupProductionButtonClick(index); };
+            slot.OnDeleteButtonClick += () => { DeleteFromQueueButtonClick(index); };
         }
 
         _slotsOrdered = foundSlots.ToArray();
