@@ -26,7 +26,7 @@ public class ResourceStorageBar : MonoBehaviour, IPointerClickHandler
 
 	public void OnPointerClick(PointerEventData eventData)
 	{
-		if (CanOpenWindow && (bool)ResourcesStorageWindow.Instance && !ResourcesStorageWindow.Instance.gameObject.activeSelf)
+		if (CanOpenWindow && ResourcesStorageWindow.Instance && !ResourcesStorageWindow.Instance.gameObject.activeSelf)
 		{
 			SharedAudio.Click();
 			ResourcesStorageWindow.Instance.Show();

@@ -62,7 +62,7 @@ public class RoomEditorWindow : BaseWindow
 		if (!isEditingRoom)
 		{
 			RoomBehaviour roomBehaviour = Singleton<PalaceBehaviour>.Instance.FindRoomByWorldCoordinates(longPressPosition);
-			if ((bool)roomBehaviour)
+			if (roomBehaviour)
 			{
 				ExEvent.NavigationEvents.IntentEditRoom.CallAsync(roomBehaviour);
 				editItemAfterZoom = true;

@@ -134,8 +134,7 @@ public class SettingsWindow : BaseWindow
 		_productionLayout.SetActive(value: true);
 		_logoImage.sprite = ((TranslationManager.CurrentLanguage() == SystemLanguage.Russian) ? _logoRU : _logoEN);
 		ShowWindow();
-		string text = ApplicationVersion.version + "/" + ApplicationVersion.build;
-		_versionText.text = "Version: " + text;
+		_versionText.text = "Version: " + ApplicationVersion.version + "/" + ApplicationVersion.build;
 		_accountText.text = NetworkManager.Instance.AccountId;
 	}
 }
