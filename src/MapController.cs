@@ -164,17 +164,17 @@ public class MapController : MonoBehaviour
         Vector3 end = _worldCamera.ScreenToWorldPoint(to);
         Vector3 dragPoint = _worldCamera.transform.position;
 
-        float min = _sortedLocTransforms[_maxLocation].position.x;
-        float max = _sortedLocTransforms[_minLocation].position.x;
+        float max = _sortedLocTransforms[_maxLocation].position.x;
+        float min = _sortedLocTransforms[_minLocation].position.x;
 
-        if (dragPoint.x > min)
+        if (dragPoint.x > max)
         {
-            float dist = 1 + dragPoint.x - min;
+            float dist = 1 + dragPoint.x - max;
             dragPoint.x += (start.x - end.x) / Mathf.Pow(dist, 2);
         }
-        else if (dragPoint.x < max)
+        else if (dragPoint.x < min)
         {
-            float dist = 1 + max - dragPoint.x;
+            float dist = 1 + min - dragPoint.x;
             dragPoint.x += (start.x - end.x) / Mathf.Pow(dist, 2);
         }
         else

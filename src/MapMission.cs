@@ -82,9 +82,9 @@ public class MapMission : MonoBehaviour, IPointerClickHandler
         if (_chestInstance != null)
             return;
 
-        var palace = UniformItemDatabase.GetChest(_missionData.chestId);
+        var chest = UniformItemDatabase.GetChest(_missionData.chestId);
 
-        _chestInstance = Instantiate(palace.Prefab, transform);
+        _chestInstance = Instantiate(chest.Prefab, transform);
         _chestInstance.transform.position = transform.position;
     }
 
