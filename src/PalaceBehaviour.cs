@@ -156,18 +156,18 @@ public class PalaceBehaviour : Singleton<PalaceBehaviour>
     public static IVector2 PositionToCell(Vector3 position)
     {
         var settings = Instance.PalaceSettings;
-        var share = Instance.transform.InverseTransformPoint(position);
-        var x = share.x;
-        var y = share.y;
+        var local = Instance.transform.InverseTransformPoint(position);
+        var x = local.x;
+        var y = local.y;
 
         var blockTotalHeight = settings.PalaceBlockHeight * settings.RoomSizeOuter.y + settings.PartitionHeight;
         var palaceBlockNumber = Mathf.FloorToInt(y / blockTotalHeight);
 
-        var maxX = Mathf.RoundToInt(x / settings.RoomSizeOuter.x);
+        var cellX = Mathf.RoundToInt(x / settings.RoomSizeOuter.x);
         var y2 = y - settings.PartitionHeight * Mathf.Max(0, palaceBlockNumber);
-        var maxY = Mathf.RoundToInt(y2 / settings.RoomSizeOuter.y);
+        var cellY = Mathf.RoundToInt(y2 / settings.RoomSizeOuter.y);
 
-        return new IVector2(maxX, maxY);
+        return new IVector2(cellX, cellY);
     }
 
     public static Vector3 CellToPosition(IVector2 position)
@@ -271,7 +271,7 @@ public class PalaceBehaviour : Singleton<PalaceBehaviour>
     {
         foreach (var specialCharacter in _specialCharacters)
         {
-            var go = Instantiate(specialCharacter, new Vector3(-100, -100, 0), Quaternion.identity, CharactersRoot);
+            Instantiate(specialCharacter, new Vector3(-100, -100, 0), Quaternion.identity, CharactersRoot);
         }
     }
 
@@ -564,8 +564,8 @@ public class PalaceBehaviour : Singleton<PalaceBehaviour>
             }
         }
 
-        var part2 = CachePart(PalaceParts.GetPart(PalacePartType.Roof), pos);
-        part2.transform.localScale = scale;
+        var roof = CachePart(PalaceParts.GetPart(PalacePartType.Roof), pos);
+        roof.transform.localScale = scale;
     }
 
     private void PlaceColonadeDownwards(int xCell, int yCell, int height, float xOffset)
@@ -884,22 +884,22 @@ public class PalaceBehaviour : Singleton<PalaceBehaviour>
 
         public Vector2 GetCenterCell()
         {
-            return new Vector2((minX + maxX) / (float)2, (minY + maxY) / (float)2);
+            return new Vector2((minX + maxX) / 2f, (minY + maxY) / 2f);
         }
 
         public Vector2 GetTopCenterPoint()
         {
-            return new Vector2((minX + maxX) / (float)2, maxY + 0.5f);
+            return new Vector2((minX + maxX) / 2f, maxY + 0.5f);
         }
 
         public Vector2 GetTopLeftRoomPoint()
         {
-            return new Vector2(minX / (float)2, maxY + 0.5f);
+            return new Vector2(minX / 2f, maxY + 0.5f);
         }
 
         public Vector2 GetTopRightRoomPoint()
         {
-            return new Vector2(maxX / (float)2, maxY + 0.5f);
+            return new Vector2(maxX / 2f, maxY + 0.5f);
         }
 
         public Vector2 GetTopRightPoint()
@@ -914,7 +914,7 @@ public class PalaceBehaviour : Singleton<PalaceBehaviour>
 
         public Vector2 GetBottomCenterPoint()
         {
-            return new Vector2((minX + maxX) / (float)2, minY - 0.5f);
+            return new Vector2((minX + maxX) / 2f, minY - 0.5f);
         }
     }
     #endregion

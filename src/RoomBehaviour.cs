@@ -317,8 +317,8 @@ public class RoomBehaviour : EventBehaviour
 		foreach (var item in items.Values)
 		{
 			var size = item.GetSize;
-			var resource = new Vector2(size.x * cellSize, size.y * cellSize);
-			var rect = new Rect(item.transform.position, resource);
+			var rectSize = new Vector2(size.x * cellSize, size.y * cellSize);
+			var rect = new Rect(item.transform.position, rectSize);
 			if (rect.Contains(world))
 				return item;
 		}

@@ -86,7 +86,7 @@ public class RoomEditor : Singleton<RoomEditor>
 
         if (currentDecoration.Data != null)
         {
-            AcceptItem2();
+            PlaceCurrentItem();
         }
         else
         {
@@ -106,7 +106,7 @@ public class RoomEditor : Singleton<RoomEditor>
                     currentDecoration.SetId(data.workbench.id);
                     currentRoom.AddWorkbenchInfo((WorkbenchBehaviour) currentDecoration);
 
-                    AcceptItem2();
+                    PlaceCurrentItem();
                     long gainedExp = data.palace.exp - prevPlayerExp;
                     SharedAudio.Play(_buyDecorationSound);
 
@@ -125,7 +125,7 @@ public class RoomEditor : Singleton<RoomEditor>
                     currentDecoration.SetId(data.decoration.id);
                     currentRoom.AddItemInfo(currentDecoration);
 
-                    AcceptItem2();
+                    PlaceCurrentItem();
                     long gainedExp = data.palace.exp - prevPlayerExp;
                     SharedAudio.Play(_buyDecorationSound);
 
@@ -136,7 +136,7 @@ public class RoomEditor : Singleton<RoomEditor>
         }
     }
 
-    private void AcceptItem2()
+    private void PlaceCurrentItem()
     {
         FreeCurrentItemGrid();
 

@@ -279,7 +279,7 @@ public class WorkbenchBehaviour : RoomDecoration, IPointerClickHandler {
     if (data.visualizedReward.amount > 0 && _goldBag == null)
       SpawnGoldBag();
 
-    if (reward.amount >= Mathf.Min(REWARD_MINIMUM_AMOUNT, (float)((WorkbenchItem)resource).GoldCapacity))
+    if (reward.amount >= Mathf.Min(REWARD_MINIMUM_AMOUNT, ((WorkbenchItem)resource).GoldCapacity))
       WorkbenchEvents.RequestBuy.Call(this, reward.amount);
   }
 
@@ -293,10 +293,6 @@ public class WorkbenchBehaviour : RoomDecoration, IPointerClickHandler {
       return;
     }
     
-    var p = transform.position;
-    var p2 = p;
-    p2.x += .3f;
-
     _goldBag = CurrencyResourceBag.SpawnCurrency(transform.position, Currency.GOLD, () => {
 
       Vector3 bagPosition = _goldBag.transform.position;
@@ -393,8 +389,8 @@ public class WorkbenchBehaviour : RoomDecoration, IPointerClickHandler {
     int old = _lastProductionSlot;
     _lastProductionSlot = data.queue.IndexOf(slot);
 
-    int px = (slot.completeAt - NetworkManager.Instance.GetServerTime()).TotalSecondsInt();
-    FirstSlotSecondsLeft = px < 0 ? 0 : px;
+    int secondsLeft = (slot.completeAt - NetworkManager.Instance.GetServerTime()).TotalSecondsInt();
+    FirstSlotSecondsLeft = secondsLeft < 0 ? 0 : secondsLeft;
 
     if (old != _lastProductionSlot) {
       WorkbenchEvents.ProductionFinished.Call(this);
