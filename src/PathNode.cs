@@ -125,14 +125,14 @@ public class PathNodeTeleport : PathNode
         if (!_isTeleporting)
         {
             _isTeleporting = true;
-            character.gameObject.EaseInHide(() => IsHidden(character));
+            character.gameObject.EaseInHide(() => OnHidden(character));
         }
 
         bool result = _isFinishedTeleporting == false;
         return result;
     }
 
-    private void IsHidden(BaseCharacter character)
+    private void OnHidden(BaseCharacter character)
     {
         float z = character.transform.position.z;
         character.transform.position = new Vector3(WorldPosition.x, WorldPosition.y, z);

@@ -254,10 +254,9 @@ namespace Characters
             _actionMachine.Click();
             _goldBag = CurrencyResourceBag.SpawnCurrency(transform.position, currency.name, () => {
                 var bagPosition = _goldBag.transform.position;
-                var goldPos = _goldBag.transform.position;
                 _goldBag = null;
                 NetworkManager.Api.CollectVisitor(visitorId, (collectData) => {
-                    CurrencyPopup.Spawn(currency, goldPos);
+                    CurrencyPopup.Spawn(currency, bagPosition);
                     ValuablesEvents.VisCurrency.Call(
                         new CurrencyGained(bagPosition, currency, SourceCamtype.World));
                 });
@@ -323,7 +322,7 @@ namespace Characters
             if (!isSelected) return;
             _actionMachine.Deselect();
             isSelected = false;
-            SetDrawOrder(70);
+            SetDrawOrder((int)DRAW_ORDER.WORKER_IN_HALL);
             HideSelection();
         }
 

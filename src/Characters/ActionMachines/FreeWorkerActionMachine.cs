@@ -88,7 +88,7 @@ namespace Characters.ActionMachines
         {
             _isRunningBackToWorkerRoom = false;
             _character.transform.position = _room.GetRandomPointOnFloor();
-            _character.Unhide(70);
+            _character.Unhide((int)DRAW_ORDER.WORKER_IN_HALL);
             _character.gameObject.EaseOutShow();
             _isNewlyCreated = false;
         }

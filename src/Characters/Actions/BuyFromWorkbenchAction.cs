@@ -7,7 +7,7 @@ namespace Characters.Actions
 {
     public class BuyFromWorkbenchAction : IAction, IDisposable
     {
-        private string _workbench;
+        private string _workbenchId;
         private long _amount;
         private BaseCharacter _character;
 
@@ -17,7 +17,7 @@ namespace Characters.Actions
             IsFinished = false;
 
             _character = character;
-            _workbench = workbenchId;
+            _workbenchId = workbenchId;
             _amount = amount;
         }
 
@@ -33,7 +33,7 @@ namespace Characters.Actions
         {
             if (IsFinished)
                 return;
-            VisitorsEvents.BuyFromWorkbench.Call(_workbench, _amount);
+            VisitorsEvents.BuyFromWorkbench.Call(_workbenchId, _amount);
             IsFinished = true;
         }
 
