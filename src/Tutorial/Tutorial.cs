@@ -242,9 +242,9 @@ namespace Tutorial
       });
     }
 
-    private Vector3 TranslateCoordinates(Vector3 object_worldCameraPosition)
+    private Vector3 TranslateCoordinates(Vector3 worldPosition)
     {
-      var screenCameraPosition = _worldCamera.WorldToScreenPoint(object_worldCameraPosition);
+      var screenCameraPosition = _worldCamera.WorldToScreenPoint(worldPosition);
       var uiCameraPosition = _uiCamera.ScreenToWorldPoint(screenCameraPosition);
       return uiCameraPosition;
     }

@@ -26,8 +26,8 @@ namespace Tutorial.Stages
             TutorialUtils.AssertLevelAndExp(2);
             TutorialUtils.AssertRooms(1);
 
-            var workbench = Singleton<PalaceBehaviour>.Instance.GetComponentsInChildren<WorkbenchBehaviour>().ToList();
-            var repaired = workbench.Where(wb => wb.WbData.isRepaired).ToList();
+            var workbenches = Singleton<PalaceBehaviour>.Instance.GetComponentsInChildren<WorkbenchBehaviour>().ToList();
+            var repaired = workbenches.Where(wb => wb.WbData.isRepaired).ToList();
 
             TutorialUtils.Assert("workbenches == 1", repaired.Count == 1);
 
