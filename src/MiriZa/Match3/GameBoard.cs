@@ -1033,13 +1033,13 @@ namespace MiriZa.Match3
 		private void PlayCircleMagicEffects(IVector2 cell, float bombRadius)
 		{
 			int r = Mathf.CeilToInt(bombRadius);
-			int minY = Mathf.Max(cell.x - r, 0);
-			int maxY = Mathf.Min(cell.x + r, BoardSize.x);
-			int minX = Mathf.Max(cell.y - r, 0);
-			int maxX = Mathf.Min(cell.y + r, BoardSize.y);
+			int minX = Mathf.Max(cell.x - r, 0);
+			int maxX = Mathf.Min(cell.x + r, BoardSize.x);
+			int minY = Mathf.Max(cell.y - r, 0);
+			int maxY = Mathf.Min(cell.y + r, BoardSize.y);
 			float sqrR = bombRadius*bombRadius;
-			for (int x = minY; x < maxY; x++)
-				for (int y = minX; y < maxX; y++)
+			for (int x = minX; x < maxX; x++)
+				for (int y = minY; y < maxY; y++)
 				{
 					Gem gem = GetGem(x, y);
 					if (gem == null)
