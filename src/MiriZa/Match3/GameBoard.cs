@@ -660,11 +660,11 @@ namespace MiriZa.Match3
 						if (triggered)
 							break;
 						// now check if gem can fall diagonally to hole
-						var leftColumnCell = GetCell(x,y - 1);
-						var leftColumnGem = GetGem(x, y - 1);
-						if (leftColumnCell != null && leftColumnCell.Data.IsContainer)
+						var lowerCell = GetCell(x,y - 1);
+						var lowerGem = GetGem(x, y - 1);
+						if (lowerCell != null && lowerCell.Data.IsContainer)
 						{
-							if (leftColumnGem == null || !leftColumnGem.IsStable)
+							if (lowerGem == null || !lowerGem.IsStable)
 								continue;
 						}
 						if (!SomethingBlockingFallingFromTop(checkCell))
@@ -1261,9 +1261,9 @@ namespace MiriZa.Match3
 				gem.FallTo(fall);
 				return true;
 			}
-			var leftColumnCell = GetCell(fall.x, fall.y - 1);
-			var leftColumnGem = GetGem(fall.x, fall.y - 1);
-			var simpleBoardCell = leftColumnCell == null || !leftColumnCell.Data.IsContainer || (leftColumnGem != null);
+			var lowerCell = GetCell(fall.x, fall.y - 1);
+			var lowerGem = GetGem(fall.x, fall.y - 1);
+			var simpleBoardCell = lowerCell == null || !lowerCell.Data.IsContainer || (lowerGem != null);
 			if (SomethingBlockingFallingFromTop(fall) && simpleBoardCell)
 			{
 				gem.FallTo(fall);
