@@ -797,8 +797,8 @@ namespace MiriZa.Match3
 					}
 					// using smart gem creation mechanics 
 					var gemNum = 1 + UnityEngine.Random.Range(0, _currentGemsVariants);
-					var gemItem0 = Settings.GetGemById(gemNum);
-					var g = CreateGemAtcell(cell, gemItem0);
+					var randomGemItem = Settings.GetGemById(gemNum);
+					var g = CreateGemAtcell(cell, randomGemItem);
 					var avoidGemCombination = !noMoreMoves;
 					var combo = GetCombination(g, avoidGemCombination);
 
@@ -808,8 +808,8 @@ namespace MiriZa.Match3
 						int prev = gemNum;
 						while (gemNum == prev)
 							gemNum = 1 + UnityEngine.Random.Range(0, _currentGemsVariants);
-						gemItem0 = Settings.GetGemById(gemNum);
-						g.SetType(gemItem0);
+						randomGemItem = Settings.GetGemById(gemNum);
+						g.SetType(randomGemItem);
 						combo = GetCombination(g);
 					}
 					if (it >= 19)

@@ -10,9 +10,9 @@ namespace MiriZa.Match3
         {
             for (var i = 0; i < ParticlesToPlay.Length; i++)
             {
-                var particlesToPlay = ParticlesToPlay[i].main;
+                var main = ParticlesToPlay[i].main;
 
-                particlesToPlay.startColor = new ParticleSystem.MinMaxGradient(particlesToPlay.startColor.colorMin,
+                main.startColor = new ParticleSystem.MinMaxGradient(main.startColor.colorMin,
                     Color.Lerp(gemItem.Color1, gemItem.Color2, Random.Range(0.0f, 1.0f)));
                 ParticlesToPlay[i].Play();
             }
