@@ -579,7 +579,7 @@ namespace MiriZa.Match3
 			// blow all gems in combination
 			int scoreForGem = IBoard.GEM_COST * combination.Count;
 			if (combination.Count > 3)
-				scoreForGem = (int)(scoreForGem * Mathf.Pow(1.3f, (float)(combination.Count - 3)));
+				scoreForGem = (int)(scoreForGem * Mathf.Pow(1.3f, combination.Count - 3));
 			_score += scoreForGem;
 			if (OnScoreChanged != null)
 				OnScoreChanged(_score);
