@@ -36,7 +36,7 @@ public class HeroResourceSlot : MonoBehaviour, IPointerClickHandler
 
         if (w != null)
         {
-            Warcamp.OnUpdated2.AddListener(this, () =>
+            Warcamp.OnWarcampUpdated.AddListener(this, () =>
             {
                 CheckWarcampBought(w.ResourceId);
             }, false);
@@ -52,7 +52,7 @@ public class HeroResourceSlot : MonoBehaviour, IPointerClickHandler
             return;
         }
         gameObject.SetActive(true);
-        Warcamp.OnUpdated2.RemoveAllListeners(this);
+        Warcamp.OnWarcampUpdated.RemoveAllListeners(this);
     }
 
     public void OnPointerClick(PointerEventData eventData)

@@ -5,7 +5,7 @@ using UniRx;
 
 public class Warcamp
 {
-    public static readonly Utility.ValueDelegate OnUpdated2 = new Utility.ValueDelegate();
+    public static readonly Utility.ValueDelegate OnWarcampUpdated = new Utility.ValueDelegate();
     public static Subject<Unit> OnUpdated = new Subject<Unit>();
 
     public static Subject<WarcampPartData> OnPartBought = new Subject<WarcampPartData>();
@@ -27,7 +27,7 @@ public class Warcamp
         }
 
         OnUpdated.OnNext(Unit.Default);
-        OnUpdated2.Invoke();
+        OnWarcampUpdated.Invoke();
     }
 
     public static void Update(WarcampPartData part)
@@ -47,7 +47,7 @@ public class Warcamp
         }
 
         OnUpdated.OnNext(Unit.Default);
-        OnUpdated2.Invoke();
+        OnWarcampUpdated.Invoke();
     }
 
     public static WarcampPartData GetPart(string partId)

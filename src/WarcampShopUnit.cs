@@ -42,7 +42,7 @@ public class WarcampShopUnit : MonoBehaviour
 			Heroes.ObserveHeroClass(_resource).RemoveAllListeners(this);
 
 		Wallet.ItemsCount.RemoveAllListeners(this);
-		Warcamp.OnUpdated2.RemoveAllListeners(this);
+		Warcamp.OnWarcampUpdated.RemoveAllListeners(this);
 	}
 
 	public void Setup(HeroItem resource, System.Action<WarcampShopUnit, HeroItem> callback)
@@ -55,7 +55,7 @@ public class WarcampShopUnit : MonoBehaviour
 
 		Heroes.ObserveHeroClass(_resource).AddListener(this, c => _heroCount.text = c.ToString(), fireNow: true);
 		Wallet.ItemsCount.AddListener(this, _ => CheckResources(), fireNow: true);
-		Warcamp.OnUpdated2.AddListener(this, CheckWarcamp, fireNow: true);
+		Warcamp.OnWarcampUpdated.AddListener(this, CheckWarcamp, fireNow: true);
 
 		ApplyOutfit();
 	}
