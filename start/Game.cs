@@ -203,10 +203,11 @@ namespace LastHero.Start
         }
 
         // What the engine's raycast reaches: while the tutorial's blocker panel is up, only what is drawn over it (the tutorial's
-        // own hint copy and the dialog window); never an object whose 2D colliders are all switched off.
+        // own hint copy and the dialog window); never an object whose own 2D colliders are all switched off (a room has none: it is
+        // reached at its point whatever the bags lying in it do).
         static bool Reachable(GameObject go)
         {
-            var colliders = go.GetComponentsInChildren<Collider2D>(false);
+            var colliders = go.GetComponents<Collider2D>();
             return (!Blocked() || go.transform.GetComponentInParent<Tutorial.Tutorial>() != null || go.transform.GetComponentInParent<UI.Windows.Dialog.DialogWindow>() != null)
                    && (colliders.Length == 0 || colliders.Any(c => c.enabled));
         }

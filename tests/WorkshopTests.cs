@@ -150,7 +150,7 @@ public class WorkshopTests
     }
 
     [Fact]
-    public void TappingARoomCollectsItsBags()
+    public void TappingARoomCollectsItsBagsAndItsDoubleTapOpensItsWorkbench()
     {
         using (var session = Workshop.Open(account =>
         {
@@ -161,9 +161,12 @@ public class WorkshopTests
         }))
         {
             PalacePlay.Expect(session, () => Workshop.Bench.GoldBag != null && Workshop.Bench.ResBox != null);
-            PalacePlay.TapWorld(session, Workshop.Bench.GetComponentInParent<RoomBehaviour>().transform.position);
+            // Tapped by name as the README's `tap`: the second tap of the double tap reaches the room while its bags are being taken.
+            session.Game.Tap(Workshop.Bench.GetComponentInParent<RoomBehaviour>().gameObject);
+            session.Game.Tap(Workshop.Bench.GetComponentInParent<RoomBehaviour>().gameObject);
             PalacePlay.Expect(session, () => session.ScreenLines().Contains("Gold: 600") && session.ScreenLines().Contains("StorageBarCount: 6 / 50"));
             Assert.Empty(Workshop.Mill(session).queue);
+            PalacePlay.Expect(session, () => WorkbenchWindow.Instance.Stage == BaseWindow.ShowStage.Opened);
         }
     }
 
