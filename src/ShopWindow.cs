@@ -113,19 +113,7 @@ public class ShopWindow : BaseWindow
 		else
 		{
 			List<BaseRoomItem> items = UniformItemDatabase.GetRoomItems(currentCategory);
-			items.Sort(delegate(BaseRoomItem l1, BaseRoomItem l2)
-			{
-				int result = l1.Level.CompareTo(l2.Level);
-				if (result == 0)
-				{
-					result = l1.Rank.CompareTo(l2.Rank);
-				}
-				if (result == 0)
-				{
-					result = l1.Price.amount.CompareTo(l2.Price.amount);
-				}
-				return result;
-			});
+			items.Sort(CompareByLevelRankPrice);
 			SpawnButtons(items, delegate(StorageItemButton button, BaseRoomItem item)
 			{
 				button.SetupShop(item, OnClickItem);
@@ -133,6 +121,21 @@ public class ShopWindow : BaseWindow
 		}
 		Scroll.verticalNormalizedPosition = 1f;
 		LayoutRebuilder.ForceRebuildLayoutImmediate(ItemsContents);
+	}
+
+	// The shop's order of items: by level, then rank, then price (the workbench shop sorts the same way).
+	public static int CompareByLevelRankPrice(BaseRoomItem l1, BaseRoomItem l2)
+	{
+		int result = l1.Level.CompareTo(l2.Level);
+		if (result == 0)
+		{
+			result = l1.Rank.CompareTo(l2.Rank);
+		}
+		if (result == 0)
+		{
+			result = l1.Price.amount.CompareTo(l2.Price.amount);
+		}
+		return result;
 	}
 
 	private void SpawnButtons<T>(ICollection<T> list, Action<StorageItemButton, T> act)

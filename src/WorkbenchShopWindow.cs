@@ -62,19 +62,7 @@ public class WorkbenchShopWindow : BaseWindow
     private void RefreshSlots()
     {
         List<WorkbenchItem> workbenches = new List<WorkbenchItem>(UniformItemDatabase.GetWorkbenches());
-        workbenches.Sort(delegate(WorkbenchItem l1, WorkbenchItem l2)
-        {
-            int result = l1.Level.CompareTo(l2.Level);
-            if (result == 0)
-            {
-                result = l1.Rank.CompareTo(l2.Rank);
-            }
-            if (result == 0)
-            {
-                result = l1.Price.amount.CompareTo(l2.Price.amount);
-            }
-            return result;
-        });
+        workbenches.Sort(ShopWindow.CompareByLevelRankPrice);
 
         for (int i = slots.Count; i < workbenches.Count; i++)
         {
